@@ -1107,6 +1107,7 @@ public class GameSettings {
 		noTags = false;
 
 		gameEventsMode = 0;
+		mapEmail = String.Empty;
 
 		storyPanel = 0;
 		inceptionPanel = 0;

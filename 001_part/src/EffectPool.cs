@@ -1,0 +1,37 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Reuses one kind of animated effect (an explosion, say). GetEffect hands out a pooled effect or a new copy of the
+/// prefab; when its animation ends the effect hides itself and comes back through PoolEffect.
+/// </summary>
+public class EffectPool : MonoBehaviour {
+	// The effect copied when the pool is empty. With none assigned, a plain object with an Animator is made.
+	public EffectManager effectPrefab;
+
+	private Stack<EffectManager> pooled = new Stack<EffectManager>();
+
+	/// <summary>
+	/// An effect placed at position and linked to this pool; call its Play() to show it.
+	/// </summary>
+	public EffectManager GetEffect(Vector3 position) {
+		EffectManager effect;
+		if (pooled.Count > 0) {
+			effect = pooled.Pop();
+		} else if (effectPrefab != null) {
+			effect = Instantiate(effectPrefab);
+		} else {
+			effect = new GameObject("Effect", typeof(Animator), typeof(EffectManager)).GetComponent<EffectManager>();
+		}
+		effect.pool = this;
+		effect.transform.position = position;
+		return effect;
+	}
+
+	/// <summary>
+	/// Takes back a finished effect (EffectManager has already hidden it) for a later GetEffect.
+	/// </summary>
+	public void PoolEffect(EffectManager effect) {
+		pooled.Push(effect);
+	}
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Preset "Sloop": a 13x6 hull with the command module centred on (6,3).
+/// The statics are read by BuildShipContainer.shipType and ShipBrowserPanel; they must not be changed.
+/// </summary>
+public class Ship6 : ShipPlan {
+
+	public static string shipName = "Sloop";
+
+	/// <summary>[x,y] grid of HullSection.HullType values, one inner row per column x, from y = 0 up.</summary>
+	public static int[,] shipPlan = new int[,] {
+		{0,1,1,1,1,0},
+		{4,1,1,1,1,3},
+		{1,1,1,1,1,1},
+		{1,1,1,1,1,1},
+		{1,1,1,1,1,1},
+		{1,1,1,1,1,1},
+		{1,1,1,1,1,1},
+		{1,1,1,1,1,1},
+		{1,1,1,1,1,1},
+		{1,1,1,1,1,1},
+		{1,1,1,1,1,1},
+		{1,1,1,1,1,1},
+		{5,1,9,9,1,2}
+	};
+
+	/// <summary>Centre of the 3x3 command footprint.</summary>
+	public static int commandCenterX = 6;
+	public static int commandCenterY = 3;
+
+	/// <summary>The plan owns a copy of the preset hull.</summary>
+	public Ship6() : base((int[,])shipPlan.Clone(), commandCenterX, commandCenterY) {
+	}
+
+	/// <summary>A new list on each call, so callers may change it. Positions are lower-left cells.</summary>
+	public static List<ShipPlan.ModulePlan> GetDefaultModules() {
+		List<ShipPlan.ModulePlan> modules = new List<ShipPlan.ModulePlan>();
+		modules.Add(new ShipPlan.ModulePlan(ShipPlan.ModuleType.ENGINE, 0, 1));
+		modules.Add(new ShipPlan.ModulePlan(ShipPlan.ModuleType.TANK, 2, 3));
+		modules.Add(new ShipPlan.ModulePlan(ShipPlan.ModuleType.DISCHARGE, 8, 0));
+		modules.Add(new ShipPlan.ModulePlan(ShipPlan.ModuleType.PARTICLEGRABBER, 8, 3));
+		modules.Add(new ShipPlan.ModulePlan(ShipPlan.ModuleType.PARTICLEBEAM, 11, 2));
+		modules.Add(new ShipPlan.ModulePlan(ShipPlan.ModuleType.PARTICLEBEAM, 11, 3));
+		return modules;
+	}
+
+	public override string GetDataName() {
+		return "Ship6";
+	}
+}

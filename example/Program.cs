@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Starts the game on one mission and runs it, playing the engine's part: the game scene is built when the
+/// game loads it (GameScene), and each frame is one game tick (EngineHost.Frame at 30 a second).
+/// </summary>
+static class Program {
+	const string USAGE = "usage: Example <save file | embedded mission | --seed N> [--ticks N] [--edit] [--save FILE]";
+
+	static int Main(string[] args) {
+		string mission = null;
+		int? seed = null;
+		int ticks = 900;
+		bool edit = false;
+		string saveTo = null;
+		for (int i = 0; i < args.Length; i++) {
+			switch (args[i]) {
+			case "--seed": seed = int.Parse(args[++i]); break;
+			case "--ticks": ticks = int.Parse(args[++i]); break;
+			case "--edit": edit = true; break;
+			case "--save": saveTo = Path.GetFullPath(args[++i]); break;
+			default: mission = args[i]; break;
+			}
+		}
+		if (mission == null && seed == null) {
+			Console.WriteLine(USAGE);
+			return 1;
+		}
+
+		GameScene.Register();
+		if (seed != null) {
+			ProceduralMap map = new ProceduralMap(null);
+			map.settings.mapLandSeed = seed.Value;
+			map.settings.mapPlayerSeed = seed.Value;
+			map.settings.mapEnemySeed = seed.Value;
+			map.Refresh();
+			LoadingScreen.LoadGame(map, edit, GameSpace.CATEGORY.SIMULACRUM, -1);
+		} else if (File.Exists(mission)) {
+			LoadingScreen.LoadGame(Path.GetFullPath(mission), false, edit, GameSpace.CATEGORY.STORY, -1);
+		} else {
+			LoadingScreen.LoadGame(mission, true, edit, GameSpace.CATEGORY.STORY, -1);
+		}
+		for (int i = 0; i < 10 && !GameSpace.instance.loaded; i++) {
+			EngineHost.Frame();
+		}
+		GameSpace gs = GameSpace.instance;
+		if (!gs.loaded) {
+			Console.WriteLine("The mission did not load.");
+			return PrintErrors();
+		}
+		Console.WriteLine("Mission " + gs.missionName + " (" + gs.missionGUID + "), " + GameSpace.GRID_WIDTH + "x" + GameSpace.GRID_HEIGHT
+			+ " cells, " + gs.buildPanel.buildShipButtons.Count + " designs to build" + (GameSpace.editMode ? ", edit mode" : ""));
+
+		// As a player would, press the first design that has no ship yet.
+		BuildShipButton button = gs.buildPanel.buildShipButtons.FirstOrDefault(b => b.commandModule == null);
+		if (button != null) {
+			Console.WriteLine("Building a " + button.shipName + " (" + button.shipType + ")");
+			button.OnPointerDown(new PointerEventData());
+		}
+		Print(gs);
+		for (int i = 0; i < ticks; i++) {
+			EngineHost.Frame();
+			if (gs.tickCount % 150 == 0) {
+				Print(gs);
+			}
+		}
+		if (saveTo != null) {
+			SaveGameManager.SaveMission(saveTo, !GameSpace.editMode);
+			Console.WriteLine("Saved to " + saveTo);
+		}
+		return PrintErrors();
+	}
+
+	/// <summary>Time, units by kind, particles and bonds, and each ship with how far it is built.</summary>
+	static void Print(GameSpace gs) {
+		string units = string.Join(", ", gs.units.GroupBy(u => u.GetDataName() ?? u.GetType().Name)
+			.Select(g => g.Count() + " " + g.Key));
+		Particles p = gs.particles;
+		Console.WriteLine("[" + GameSpace.GetTimeString(gs.tickCount / (float)GameSpace.TICKS_PER_SECOND) + " tick " + gs.tickCount + "] "
+			+ (units.Length > 0 ? units : "no units") + "; " + (p.MAX_PARTICLES - p.quadStack.Count) + " particles, "
+			+ Bonds.instance.bonds.Count + " bonds" + (gs.missionStats.complete ? (gs.missionStats.completeVictory ? "; WON" : "; LOST") : ""));
+		foreach (CommandModule cm in gs.commandModules) {
+			string state = cm.isBuilding ? "building " + (int)(cm.builtAmt / cm.BUILD_COST * 100) + "%"
+				: cm.hullToBuildCount > 0 ? "hull " + (cm.totalHullSize - cm.hullToBuildCount) + "/" + cm.totalHullSize : "built";
+			Console.WriteLine("    " + (cm.enemy ? "enemy " : "") + "ship " + cm.UID + " " + cm.shipPlan.GetType().Name
+				+ " at " + cm.cellX + "," + cm.cellY + ": " + state);
+		}
+	}
+
+	static int PrintErrors() {
+		foreach (Exception e in EngineHost.errors) {
+			Console.WriteLine("error: " + e);
+		}
+		return EngineHost.errors.Count == 0 ? 0 : 1;
+	}
+}
