@@ -71,6 +71,7 @@ namespace UnityEngine {
 			rt.CopyFrom(tr);
 			rt.go = this;
 			components[components.IndexOf(tr)] = rt;
+			tr.destroyed = true;
 			tr = rt;
 		}
 

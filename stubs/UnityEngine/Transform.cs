@@ -76,6 +76,7 @@ namespace UnityEngine {
 				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
 				localScl = new Vector3(ps.x == 0 ? ws.x : ws.x / ps.x, ps.y == 0 ? ws.y : ws.y / ps.y, ps.z == 0 ? ws.z : ws.z / ps.z);
 			}
+			if (this is RectTransform rt) rt.SizeChanged();
 			Lifecycle.ActiveChanged(go, was);
 		}
 

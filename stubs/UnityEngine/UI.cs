@@ -68,7 +68,7 @@ namespace UnityEngine.UI {
 		[Serializable]
 		public class ToggleEvent : UnityEvent<bool> { }
 
-		[SerializeField] bool m_IsOn = true;
+		[SerializeField] bool m_IsOn;
 		[SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
 		public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 

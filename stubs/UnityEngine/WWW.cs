@@ -48,7 +48,6 @@ namespace UnityEngine {
 				WebRequest req = WebRequest.Create(url);
 				req.Method = "POST";
 				req.ContentType = "application/x-www-form-urlencoded";
-				req.ContentLength = post.Length;
 				using (Stream s = req.GetRequestStream()) s.Write(post, 0, post.Length);
 				using (WebResponse resp = req.GetResponse()) body = ReadAll(resp);
 			} catch (WebException e) {
