@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -39,11 +38,15 @@ static class Program {
 			map.settings.mapPlayerSeed = seed.Value;
 			map.settings.mapEnemySeed = seed.Value;
 			map.Refresh();
+			map.mapName = "Map " + seed.Value;
 			LoadingScreen.LoadGame(map, edit, GameSpace.CATEGORY.SIMULACRUM, -1);
 		} else if (File.Exists(mission)) {
 			LoadingScreen.LoadGame(Path.GetFullPath(mission), false, edit, GameSpace.CATEGORY.STORY, -1);
-		} else {
+		} else if (SaveGameManager.ReadDataEmbedded(mission) != null) {
 			LoadingScreen.LoadGame(mission, true, edit, GameSpace.CATEGORY.STORY, -1);
+		} else {
+			Console.WriteLine("No save file or embedded mission named " + mission);
+			return 1;
 		}
 		for (int i = 0; i < 10 && !GameSpace.instance.loaded; i++) {
 			EngineHost.Frame();
@@ -51,16 +54,17 @@ static class Program {
 		GameSpace gs = GameSpace.instance;
 		if (!gs.loaded) {
 			Console.WriteLine("The mission did not load.");
-			return PrintErrors();
+			return 1;
 		}
 		Console.WriteLine("Mission " + gs.missionName + " (" + gs.missionGUID + "), " + GameSpace.GRID_WIDTH + "x" + GameSpace.GRID_HEIGHT
 			+ " cells, " + gs.buildPanel.buildShipButtons.Count + " designs to build" + (GameSpace.editMode ? ", edit mode" : ""));
 
-		// As a player would, press the first design that has no ship yet.
-		BuildShipButton button = gs.buildPanel.buildShipButtons.FirstOrDefault(b => b.commandModule == null);
-		if (button != null) {
-			Console.WriteLine("Building a " + button.shipName + " (" + button.shipType + ")");
-			button.OnPointerDown(new PointerEventData());
+		// As a player would (not in the map editor), press each design that has no ship yet.
+		foreach (BuildShipButton button in gs.buildPanel.buildShipButtons) {
+			if (button.commandModule == null && !GameSpace.editMode) {
+				Console.WriteLine("Building a " + button.shipName + " (" + button.shipType + ")");
+				button.OnPointerDown(new PointerEventData());
+			}
 		}
 		Print(gs);
 		for (int i = 0; i < ticks; i++) {
@@ -73,7 +77,8 @@ static class Program {
 			SaveGameManager.SaveMission(saveTo, !GameSpace.editMode);
 			Console.WriteLine("Saved to " + saveTo);
 		}
-		return PrintErrors();
+		// The engine has logged each error as it happened.
+		return EngineHost.errors.Count == 0 ? 0 : 1;
 	}
 
 	/// <summary>Time, units by kind, particles and bonds, and each ship with how far it is built.</summary>
@@ -86,16 +91,9 @@ static class Program {
 			+ Bonds.instance.bonds.Count + " bonds" + (gs.missionStats.complete ? (gs.missionStats.completeVictory ? "; WON" : "; LOST") : ""));
 		foreach (CommandModule cm in gs.commandModules) {
 			string state = cm.isBuilding ? "building " + (int)(cm.builtAmt / cm.BUILD_COST * 100) + "%"
-				: cm.hullToBuildCount > 0 ? "hull " + (cm.totalHullSize - cm.hullToBuildCount) + "/" + cm.totalHullSize : "built";
+				: cm.hullToBuildCount > 0 ? "hull " + (int)((float)(cm.scannedHullCount - cm.hullToBuildCount) / cm.totalHullSize * 100) + "%" : "built";
 			Console.WriteLine("    " + (cm.enemy ? "enemy " : "") + "ship " + cm.UID + " " + cm.shipPlan.GetType().Name
 				+ " at " + cm.cellX + "," + cm.cellY + ": " + state);
 		}
-	}
-
-	static int PrintErrors() {
-		foreach (Exception e in EngineHost.errors) {
-			Console.WriteLine("error: " + e);
-		}
-		return EngineHost.errors.Count == 0 ? 0 : 1;
 	}
 }

@@ -27,11 +27,6 @@ public class Achievements {
 		unlocked.Add(achievement);
 	}
 
-	public bool IsUnlocked(Achievement achievement) {
-		Load();
-		return unlocked.Contains(achievement);
-	}
-
 	private static string GetFile() {
 		return FileManager.GetAppDataDir() + "Achievements.txt";
 	}

@@ -16,9 +16,9 @@ public class Circle : MonoBehaviour {
 	private float actualLineThickness=1;
 	
 	void Start(){
+		actualLineThickness=lineThickness;
 		RenderCircle();
 		cam=Camera.main;
-		actualLineThickness=lineThickness;
 	}
 	
 	void LateUpdate(){

@@ -39,7 +39,7 @@ public class FileManager {
 		if (PlayerPrefs.HasKey("USEDATASTORAGELOCATION") && PlayerPrefs.GetInt("USEDATASTORAGELOCATION") == 1 && PlayerPrefs.HasKey("DATASTORAGELOCATION")) {
 			string custom = PlayerPrefs.GetString("DATASTORAGELOCATION").Trim();
 			if (custom.Length > 0 && Directory.Exists(custom)) {
-				baseDir = Path.TrimEndingDirectorySeparator(custom) + Path.DirectorySeparatorChar;
+				baseDir = Path.EndsInDirectorySeparator(custom) ? custom : custom + Path.DirectorySeparatorChar;
 			}
 		}
 	}

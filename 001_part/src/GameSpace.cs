@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -145,7 +144,8 @@ public class GameSpace : MonoBehaviour {
 	}
 
 	void Update() {
-		if (!loaded) {
+		// A scene that is being replaced (its objects go at the end of the frame) no longer ticks.
+		if (!loaded || instance != this) {
 			return;
 		}
 		if (paused) {
@@ -378,7 +378,17 @@ public class GameSpace : MonoBehaviour {
 			}
 			TagCompound unitTag = new TagCompound();
 			unitTag.Add("dn", new TagString(dataName));
+			// In a fresh mission the units' play counters (the timers run on ticks, and the
+			// particles made) start at zero too, as the tick count does.
+			int updateCount = u.updateCount;
+			int particleCreationCount = u.particleCreationCount;
+			if (!playSave) {
+				u.updateCount = 0;
+				u.particleCreationCount = 0;
+			}
 			unitTag.Add("d", u.WriteData());
+			u.updateCount = updateCount;
+			u.particleCreationCount = particleCreationCount;
 			unitList.Add(unitTag);
 		}
 		root.Add("units", unitList);

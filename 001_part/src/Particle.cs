@@ -112,8 +112,8 @@ public class Particle {
 	}
 
 	/// <summary>
-	/// One tick of movement. Returns false when the particle is used up (lifetime, distance, edge,
-	/// contact, or taken back by its owner) and must go back to the pool.
+	/// One tick of movement. Returns false when the particle is used up (lifetime, distance, edge or
+	/// contact) and must go back to the pool.
 	/// </summary>
 	public bool GameUpdate() {
 		age++;
@@ -127,12 +127,10 @@ public class Particle {
 		if (recalled) {
 			Vector3 d = owner.transform.position - position;
 			d.z = 0;
-			if (d.sqrMagnitude <= reach * reach) {
-				// Back home: the owner may make it again.
-				if (owner.particleCreationCount > 0) owner.particleCreationCount--;
-				return false;
+			// It gathers at its owner until the recall ends.
+			if (d.sqrMagnitude > reach * reach) {
+				Steer(d);
 			}
-			Steer(d);
 		} else if (target != null) {
 			Vector3 d = target.transform.position - position;
 			d.z = 0;

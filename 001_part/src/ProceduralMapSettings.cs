@@ -61,9 +61,6 @@ public class ProceduralMapSettings {
 	public int playerEmitterRate; // emissions per second; 0 or less gives one a second
 	public int ampGemFactory; // the factory's most gems; 0 places no factory
 
-	// First byte of the encoding; bump it when the field list changes.
-	private const byte ENCODING_VERSION = 1;
-
 	public ProceduralMapSettings() {
 	}
 
@@ -156,13 +153,12 @@ public class ProceduralMapSettings {
 	}
 
 	/// <summary>
-	/// A version byte, then every setting as a 4-byte little-endian int in a fixed order. Equal settings give
-	/// equal bytes and any change gives different bytes.
+	/// Every setting as a 4-byte little-endian int in a fixed order. Equal settings give equal bytes and any
+	/// change gives different bytes.
 	/// </summary>
 	public byte[] GetEncodingData() {
 		MemoryStream ms = new MemoryStream();
 		BinaryWriter w = new BinaryWriter(ms);
-		w.Write(ENCODING_VERSION);
 		VisitAll(v => { w.Write(v); return v; });
 		w.Flush();
 		return ms.ToArray();
@@ -170,14 +166,13 @@ public class ProceduralMapSettings {
 
 	/// <summary>
 	/// Takes the settings back from GetEncodingData's bytes (the mission maker keeps its last settings that way).
-	/// Returns false, changing nothing, when the bytes are not such an encoding.
+	/// Bytes of another length (not such an encoding) change nothing.
 	/// </summary>
-	public bool SetEncodingData(byte[] data) {
-		if (data == null || data.Length != GetEncodingData().Length || data[0] != ENCODING_VERSION) {
-			return false;
+	public void SetEncodingData(byte[] data) {
+		if (data.Length != GetEncodingData().Length) {
+			return;
 		}
-		BinaryReader r = new BinaryReader(new MemoryStream(data, 1, data.Length - 1));
+		BinaryReader r = new BinaryReader(new MemoryStream(data));
 		VisitAll(v => r.ReadInt32());
-		return true;
 	}
 }

@@ -639,7 +639,7 @@ public class ShipBrowserPanel : MonoBehaviour {
 
         if (elop != null && elop.buildShipContainer == null && firstEntry != null) {
             BuildShipItem buildShipItem = firstEntry.GetComponent<BuildShipItem>();
-            buildShipItem.Init(firstEntry.file);
+            buildShipItem.Init(firstEntry.data);
             ShipRowClicked(firstEntry);
         }
     }

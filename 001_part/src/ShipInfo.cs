@@ -252,6 +252,30 @@ public class ShipInfo : MonoBehaviour {
 					info2Text.text = hullSize.ToString();
 				}
 			}
+
+			// Count the design's modules per type, and the finished ones on the live ship.
+			CommandModule liveCM = buildShipButton.commandModule;
+			foreach( ShipPlan.ModulePlan mp in buildShipButton.modulePlans ) {
+				moduleNums[(int)mp.moduleType]++;
+			}
+			if( liveCM != null ) {
+				foreach( ShipPlan.ModulePlan mp in liveCM.shipPlan.modules ) {
+					Module m = liveCM.shipPlan.GetModule( mp, null, true );
+					if( m != null && !m.isBuilding ) {
+						builtModuleNums[(int)mp.moduleType]++;
+					}
+				}
+			}
+			// Indexed by ModuleType; types without a count are null.
+			Text[] countTexts = { null, cannonCount, laserCount, missileCount, particleBeamCount, engineCount, energyTankCount, guppyCount, portCount, latheCount, fighterBaseCount, null, shieldCount, null, reactorCount, null, grabberCount, mk7Count, dischargerCount };
+			for( int i = 0; i < countTexts.Length; i++ ) {
+				// One number holds what SetCount shows: the total, and the built count once the CM is finished.
+				int shown = moduleNums[i] * 1000 + ( liveCM != null && !liveCM.isBuilding ? builtModuleNums[i] + 1 : 0 );
+				if( countTexts[i] != null && shown != lastModuleNums[i] ) {
+					lastModuleNums[i] = shown;
+					SetCount( countTexts[i], builtModuleNums[i], moduleNums[i] );
+				}
+			}
 		}
 	}
 

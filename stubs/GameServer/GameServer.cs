@@ -265,7 +265,7 @@ public class GameServer {
 
 	// uploadship.php / updateship.php: body = [int32 LE header length][UTF-8 header][int32 LE PNG length][PNG][ship NBT];
 	// header lines: key, MD5(ship), RGUID, name, author, CITG hash, email, w, h, Base64(desc), [replace ID], 14 module counts.
-	// Stores the ship (update: replaces the one with that ID, uploaded with the same key) → "0 <id>"; otherwise "1 " + why.
+	// Stores the ship (update: replaces the one with that ID) → "0 <id>"; otherwise "1 " + why.
 
 	string UploadShip(byte[] body, bool update) {
 		int headerLength = body.Length >= 4 ? BinaryPrimitives.ReadInt32LittleEndian(body) : -1;
@@ -307,8 +307,6 @@ public class GameServer {
 			ship = store.ships.Find(s => s.id == replaceID);
 			if (ship == null)
 				return "1 No ship with ID " + replaceID + ".";
-			if (ship.gameKey != gameKey)
-				return "1 Ship #" + replaceID + " was uploaded with another game key.";
 		} else {
 			ship = new Ship { id = store.nextShipId++ };
 			store.ships.Add(ship);
