@@ -49,6 +49,7 @@ public class MenuTests {
 	[Fact]
 	public void SettingsWriteEveryFieldAndReadItBack() {
 		FieldInfo[] fields = typeof(GameSettings).GetFields(BindingFlags.Public | BindingFlags.Static);
+		object[] before = fields.Select(f => f.GetValue(null)).ToArray();
 		CultureInfo culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		try {
@@ -73,7 +74,8 @@ public class MenuTests {
 			Assert.Contains("<DontShowAgainDialogIDs>3,8</DontShowAgainDialogIDs>", File.ReadAllText(Data + "GameSettings.xml"));
 		} finally {
 			CultureInfo.CurrentCulture = culture;
-			NoSettings();
+			File.Delete(Data + "GameSettings.xml");
+			for (int i = 0; i < fields.Length; i++) fields[i].SetValue(null, before[i]);
 		}
 	}
 
@@ -262,13 +264,15 @@ public class MenuTests {
 		p = Story("3Story");
 		Assert.Equal(("-", false, false), (p.timeText.text, p.completeText.gameObject.activeSelf, p.loadLastSaveButton.activeSelf));
 		Assert.Equal(-4, ((RectTransform)p.launchButton.transform).offsetMax.x);
+		Directory.Delete(dir, true);
+		NoStats();
 	}
 
 	[Fact]
 	public void SaveListIsNewestFirstOrByNameAsChosen() {
 		EngineHost.Reset();
 		GameSettings.sortLoadSave = 0;
-		Saves("7", GameSpace.CATEGORY.HEAP, "b.pf1", "a.pf1", "c.pf1", "d.txt");
+		string dir = Saves("7", GameSpace.CATEGORY.HEAP, "b.pf1", "a.pf1", "c.pf1", "d.txt");
 		LoadGamePanel lgp = UnityEngine.Object.Instantiate(Story("1Story").loadGamePanelPrefab).GetComponent<LoadGamePanel>();
 		lgp.Init("heap-map", GameSpace.CATEGORY.HEAP, 7);
 		TestSetup.Frames(2);
@@ -284,6 +288,7 @@ public class MenuTests {
 		// Heap saves go by the heap id, whatever the map.
 		Assert.True(SaveGameManager.HasSavedMission("other-map", GameSpace.CATEGORY.HEAP, 7));
 		Assert.False(SaveGameManager.HasSavedMission("heap-map", GameSpace.CATEGORY.HEAP, 8));
+		Directory.Delete(dir, true);
 		NoSettings();
 	}
 
@@ -306,11 +311,13 @@ public class MenuTests {
 		// inception screen, whose saves are its own.
 		Story("Codex").LaunchMission();
 		Assert.Equal("Codex", EngineHost.lastLoadedScene);
-		Saves("Codex", GameSpace.CATEGORY.INCEPTION, "x.pf1");
+		string dir = Saves("Codex", GameSpace.CATEGORY.INCEPTION, "x.pf1");
 		StoryPanel p = Story("Codex", "ModalInceptionPanel");
 		Assert.Equal((true, false), (p.loadLastSaveButton.activeSelf, Story("Codex").loadLastSaveButton.activeSelf));
 		p.LaunchMission();
 		Assert.Equal(("Codex", GameSpace.CATEGORY.INCEPTION, "GameSpace"), (GameSpace.fileToLoad, GameSpace.category, EngineHost.lastLoadedScene));
+		Directory.Delete(dir, true);
+		NoStats();
 	}
 
 	static CodexConvPanel Codex(GameObject audioPrefab) {
@@ -365,6 +372,7 @@ public class MenuTests {
 		Assert.False(AudioController.musicPlaying);
 		GameSettings.muteMusic = false;
 		Assert.Empty(EngineHost.errors);
+		NoStats();
 	}
 
 	[Fact]

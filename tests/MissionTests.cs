@@ -303,8 +303,10 @@ public class MissionTests {
 		TestSetup.Frames(1);
 
 		// The mission's load panel in the main menu, with rows that select themselves when clicked.
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
 		GameObject row = new GameObject("Row", typeof(RectTransform));
-		row.SetActive(false);
+		row.transform.SetParent(prefabs.transform);
 		SaveGameEntry entry = row.AddComponent<SaveGameEntry>();
 		entry.nameText = new GameObject("Name", typeof(RectTransform)).AddComponent<Text>();
 		entry.nameText.transform.SetParent(row.transform);

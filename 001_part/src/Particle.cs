@@ -172,10 +172,10 @@ public class Particle {
 		}
 	}
 
-	/// <summary>Turns the owner and target UIDs read by ReadData into units.</summary>
+	/// <summary>Turns the owner and target UIDs read by ReadData into units; a particle made since keeps its own.</summary>
 	public void ResolveLinks() {
-		owner = ownerUID >= 0 ? UnitManager.GetUnitByUID(ownerUID) : null;
-		target = targetUID >= 0 ? UnitManager.GetUnitByUID(targetUID) : null;
+		if (ownerUID >= 0) owner = UnitManager.GetUnitByUID(ownerUID);
+		if (targetUID >= 0) target = UnitManager.GetUnitByUID(targetUID);
 		ownerUID = -1;
 		targetUID = -1;
 	}
