@@ -74,6 +74,7 @@ public class InPlayTests {
 		Assert.True(w.Damage(5) && w.dead && gs.emitters.Count == 0);
 		Assert.Equal(0, FieldSize());
 		Assert.Equal("GiantExplosion", AudioController.played.Last());
+		Assert.NotNull(GameObject.Find("GiantExplosion(Clone)"));
 		Assert.Equal("EMITTER DESTROYED", GameEventManager.instance.events.Last().text);
 		Assert.Empty(EngineHost.errors);
 	}
@@ -184,6 +185,12 @@ public class InPlayTests {
 		b.OnPointerExit(null);
 		TestSetup.Frames(1);
 		Assert.False(info.gameObject.activeSelf);
+		bool setting = GameSettings.shipInfoOnMouseOver;
+		GameSettings.shipInfoOnMouseOver = true;
+		b.ShowHilight();
+		TestSetup.Frames(1);
+		GameSettings.shipInfoOnMouseOver = setting;
+		Assert.True(info.gameObject.activeSelf && info.buildShipButton == b);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -257,7 +264,7 @@ public class InPlayTests {
 		Press(gs, "Ship0");
 		gs.buildPanel.AddBuildButton().shipType = "Ship2";
 		GravityWell w = gs.gameControls.CreateEmitter(60, 60);
-		(w.enemyPattern, w.productionInterval, w.hasField) = (P.CENTI, 4, true);
+		(w.enemyPattern, w.terminationTime, w.hasField) = (P.CENTI, 1000, true);
 		TestSetup.Frames(30);
 		hq.commandModule.shipPlan.GetHullSections()[6, 5].DestroyHullSection(false, false);
 		string path = Path.Combine(Path.GetTempPath(), "inplay-" + Guid.NewGuid() + ".pf1");
@@ -273,8 +280,8 @@ public class InPlayTests {
 		Assert.Equal(before, Describe(loaded));
 		Assert.Equal(field, FieldSize(), 5);
 		GravityWell w2 = loaded.emitters.Single();
-		Assert.Equal((P.CENTI, 4), (w2.enemyPattern, w2.productionInterval));
-		// particles find their owner by UID on the first tick
+		Assert.Equal((P.CENTI, 1000), (w2.enemyPattern, w2.terminationTime));
+		// on the first tick the loaded particles find their owner by UID, and the new ones keep theirs
 		TestSetup.Frames(1);
 		Assert.All(Particles(loaded), p => Assert.Same(w2, p.owner));
 		Assert.Empty(EngineHost.errors);

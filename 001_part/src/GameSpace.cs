@@ -291,7 +291,10 @@ public class GameSpace : MonoBehaviour {
 			buildCellX = GRID_WIDTH / 2;
 			buildCellY = GRID_HEIGHT / 2;
 		}
-		buildPanel.AddBuildButton().shipType = "Ship8";
+		// Set as the scene's inspector would, so the info panel shows the headquarters as prebuilt.
+		BuildShipButton hq = buildPanel.AddBuildButton();
+		hq.manualShipType = "Ship8";
+		hq.shipType = "Ship8";
 	}
 
 	/// <summary>
