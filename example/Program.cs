@@ -9,19 +9,17 @@ using UnityEngine.EventSystems;
 /// game loads it (GameScene), and each frame is one game tick (EngineHost.Frame at 30 a second).
 /// </summary>
 static class Program {
-	const string USAGE = "usage: Example <save file | embedded mission | --seed N> [--ticks N] [--edit] [--save FILE]";
+	const string USAGE = "usage: Example <save file | embedded mission | --seed N> [--ticks N] [--save FILE]";
 
 	static int Main(string[] args) {
 		string mission = null;
 		int? seed = null;
 		int ticks = 900;
-		bool edit = false;
 		string saveTo = null;
 		for (int i = 0; i < args.Length; i++) {
 			switch (args[i]) {
 			case "--seed": seed = int.Parse(args[++i]); break;
 			case "--ticks": ticks = int.Parse(args[++i]); break;
-			case "--edit": edit = true; break;
 			case "--save": saveTo = Path.GetFullPath(args[++i]); break;
 			default: mission = args[i]; break;
 			}
@@ -39,11 +37,11 @@ static class Program {
 			map.settings.mapEnemySeed = seed.Value;
 			map.Refresh();
 			map.mapName = "Map " + seed.Value;
-			LoadingScreen.LoadGame(map, edit, GameSpace.CATEGORY.SIMULACRUM, -1);
+			LoadingScreen.LoadGame(map, false, GameSpace.CATEGORY.SIMULACRUM, -1);
 		} else if (File.Exists(mission)) {
-			LoadingScreen.LoadGame(Path.GetFullPath(mission), false, edit, GameSpace.CATEGORY.STORY, -1);
+			LoadingScreen.LoadGame(Path.GetFullPath(mission), false, false, GameSpace.CATEGORY.STORY, -1);
 		} else if (SaveGameManager.ReadDataEmbedded(mission) != null) {
-			LoadingScreen.LoadGame(mission, true, edit, GameSpace.CATEGORY.STORY, -1);
+			LoadingScreen.LoadGame(mission, true, false, GameSpace.CATEGORY.STORY, -1);
 		} else {
 			Console.WriteLine("No save file or embedded mission named " + mission);
 			return 1;
@@ -57,11 +55,11 @@ static class Program {
 			return 1;
 		}
 		Console.WriteLine("Mission " + gs.missionName + " (" + gs.missionGUID + "), " + GameSpace.GRID_WIDTH + "x" + GameSpace.GRID_HEIGHT
-			+ " cells, " + gs.buildPanel.buildShipButtons.Count + " designs to build" + (GameSpace.editMode ? ", edit mode" : ""));
+			+ " cells, " + gs.buildPanel.buildShipButtons.Count + " designs to build");
 
-		// As a player would (not in the map editor), press each design that has no ship yet.
+		// As a player would, press each design that has no ship yet.
 		foreach (BuildShipButton button in gs.buildPanel.buildShipButtons) {
-			if (button.commandModule == null && !GameSpace.editMode) {
+			if (button.commandModule == null) {
 				Console.WriteLine("Building a " + button.shipName + " (" + button.shipType + ")");
 				button.OnPointerDown(new PointerEventData());
 			}

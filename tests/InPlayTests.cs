@@ -200,7 +200,7 @@ public class InPlayTests {
 		BuildShipButton b = Press(gs, "Ship8");
 		CommandModule cm = b.commandModule;
 		ShipPlan plan = cm.shipPlan;
-		Assert.True(b.character == null && !cm.isBuilding && cm.hqBuilt && cm.hullToBuildCount == 0);
+		Assert.True(b.character == null && !cm.isBuilding && cm.shipPlan.HasBuiltHQ() && cm.hullToBuildCount == 0);
 		Assert.Equal((13 * 16, 11 * 16 * 2), (cm.hullTexture.width, cm.hullTexture.height));
 		Assert.Empty(plan.ScanHull(out float e, out bool[,] scanned, out int n));
 		Assert.Equal(143, n);
@@ -221,7 +221,7 @@ public class InPlayTests {
 		TestSetup.Frames(2);
 		Assert.Equal(88, hs.Cast<HullSection>().Count(h => h.dead));
 		Assert.Equal(2, gs.units.OfType<Module>().Count(m => m.plan == plan && !m.dead));
-		Assert.False(cm.hqBuilt);
+		Assert.False(cm.shipPlan.HasBuiltHQ());
 		Assert.Equal(new Color(1f, 0.5f, 0), b.image.color);
 
 		// a second Ship8 is refused unless the mission was won, or in the map editor

@@ -94,6 +94,13 @@ public class OnlineTests : IDisposable {
 		return panel;
 	}
 
+	/// <summary>Acme registered under KEY, the player holding KEY, and the CN panel built.</summary>
+	CNPanel AcmePanel() {
+		server.RegisterCorporation(KEY, "Acme", "Bob", Logo(Color.blue));
+		FileManager.SaveCNKey(KEY);
+		return BuildCNPanel();
+	}
+
 	/// <summary>Opens the panel and waits for the first row to have fetched its corporation.</summary>
 	static CNRow OpenRow(CNPanel panel) {
 		panel.mainMenu.ShowCorporateName(true);
@@ -148,9 +155,7 @@ public class OnlineTests : IDisposable {
 
 	[Fact]
 	public void CNPanelShowsEditsAndSubmitsACorporation() {
-		server.RegisterCorporation(KEY, "Acme", "Bob", Logo(Color.blue));
-		FileManager.SaveCNKey(KEY);
-		CNPanel panel = BuildCNPanel();
+		CNPanel panel = AcmePanel();
 		CNButton button = Wire(Obj("CNButton").AddComponent<CNButton>());
 		button.mainMenu = panel.mainMenu;
 		button.newBadge.SetActive(false);
@@ -176,9 +181,7 @@ public class OnlineTests : IDisposable {
 
 	[Fact]
 	public void CNPanelRefusesKeysAndTheEditorPaintsLoadsAndChecks() {
-		server.RegisterCorporation(KEY, "Acme", "Bob", Logo(Color.blue));
-		FileManager.SaveCNKey(KEY);
-		CNPanel panel = BuildCNPanel();
+		CNPanel panel = AcmePanel();
 		CNRow row = OpenRow(panel);
 		foreach (string key in new[] { "", "ABCD-EFGH-IJKL" }) {
 			panel.notifyPanel.messageText.text = "";
@@ -225,9 +228,7 @@ public class OnlineTests : IDisposable {
 
 	[Fact]
 	public void RefusedSubmitShowsTheReasonAndTakesBackOnlyTheKeyItAdded() {
-		server.RegisterCorporation(KEY, "Acme", "Bob", Logo(Color.blue));
-		FileManager.SaveCNKey(KEY);
-		CNPanel panel = BuildCNPanel();
+		CNPanel panel = AcmePanel();
 		CNRow row = OpenRow(panel);
 		// The server loses the record: an edit is refused, and the key the player held stays.
 		server.Stop();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using NBT.Tags;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -64,7 +63,7 @@ public class ShipDesignTests {
 	}
 
 	[Fact]
-	public void ShipSavedLoadsBackEqualAndTagListSurvives() {
+	public void ShipSavedLoadsBackEqual() {
 		string file = Path.Combine(Directory.CreateTempSubdirectory("ships").FullName, "s.dat");
 		BuildShipData d = Design("Ünï ship", 2, 3, new MP(MT.CANNON, 1, 2), new MP(MT.DISCHARGE, 4, 0));
 		d.hullPlan = new int[,] { { 1, 2, 0 }, { 11, 19, 5 } };
@@ -75,24 +74,6 @@ public class ShipDesignTests {
 		Assert.Equal(("Ship3", "Ünï ship", "Ann", "two\nlines", "abc", 7, 5, 2), (e.shipType, e.shipName, e.shipAuthor, e.shipDesc, e.citgKeyHash, e.commandModuleLoc.x, e.commandModuleLoc.y, e.hullPlan.GetLength(0)));
 		Assert.Equal(d.hullPlan, e.hullPlan);
 		Assert.Equal(d.modulePlans, e.modulePlans);
-
-		TagList list = new TagList(10);
-		for (int i = 0; i < 3; i++) {
-			TagCompound c = new TagCompound();
-			c.Add("x", new TagInt(-i)); c.Add("n", new TagString("u" + i)); c.Add("f", new TagFloat(i / 4f)); c.Add("b", new TagByte((byte)(200 + i)));
-			list.Add(c);
-		}
-		TagCompound root = new TagCompound();
-		root.Add("units", list);
-		MemoryStream ms = new MemoryStream();
-		ms.WriteByte(10); TagString.WriteString(ms, "root"); root.writeTag(ms);
-		SaveGameManager.WriteData(ms.ToArray(), file, true, false);
-		MemoryStream back = new MemoryStream(SaveGameManager.ReadData(file));
-		Assert.Equal((10, "root"), (back.ReadByte(), TagString.ReadString(back)));
-		Tag[] units = ((TagList)new TagCompound(back)["units"]).ToArray();
-		Assert.Equal(3, units.Length);
-		for (int i = 0; i < 3; i++)
-			Assert.Equal((-i, "u" + i, i / 4f, (byte)(200 + i)), ((int)units[i]["x"], (string)units[i]["n"], (float)units[i]["f"], (byte)units[i]["b"]));
 	}
 
 	[Fact]

@@ -37,8 +37,6 @@ public class CommandModule : Module {
 	public int buildTicks;
 	/// <summary>Ticks left of a stun: no building and no energy.</summary>
 	public int stunTicks;
-	/// <summary>The plan's headquarters module stands finished (ShipPlan.HasBuiltHQ).</summary>
-	public bool hqBuilt;
 	/// <summary>The hull's normal map, from ShipPlan.GetBaseHeightTexture.</summary>
 	[NonSerialized]
 	public Texture2D hullTexture;
@@ -145,7 +143,6 @@ public class CommandModule : Module {
 			Module m = shipPlan.GetModule(mp, this);
 			if (m != null) m.AddEnergy(m.BUILD_COST);
 		}
-		hqBuilt = shipPlan.HasBuiltHQ();
 		BuildHull();
 	}
 
@@ -213,7 +210,6 @@ public class CommandModule : Module {
 				energyStore -= m.AddEnergy(Mathf.Min(energyStore, MODULE_BUILD_RATE));
 			}
 		}
-		hqBuilt = shipPlan.HasBuiltHQ();
 	}
 
 	/// <summary>
@@ -319,7 +315,6 @@ public class CommandModule : Module {
 				m.isBuilding = m.builtAmt < m.BUILD_COST;
 			}
 		}
-		hqBuilt = plan.HasBuiltHQ();
 	}
 
 	/// <summary>

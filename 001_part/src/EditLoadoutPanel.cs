@@ -96,9 +96,7 @@ public class EditLoadoutPanel : BuildShipContainer {
 	/// Shows the hull view again, drawn from the design on screen.
 	/// </summary>
 	public void ExpandHullContainer() {
-		if (hullImage != null) {
-			hullImage.gameObject.SetActive(true);
-		}
+		hullImage.gameObject.SetActive(true);
 		RefreshHull();
 	}
 
@@ -134,26 +132,18 @@ public class EditLoadoutPanel : BuildShipContainer {
 	}
 
 	void ReadFields() {
-		if (nameInputField != null) {
-			shipName = nameInputField.text;
-		}
-		if (authorInputField != null) {
-			shipAuthor = authorInputField.text;
-		}
+		shipName = nameInputField.text;
+		shipAuthor = authorInputField.text;
 	}
 
 	void RefreshEditor() {
-		if (nameInputField != null) {
-			nameInputField.text = shipName != null ? shipName : string.Empty;
-		}
-		if (authorInputField != null) {
-			authorInputField.text = shipAuthor != null ? shipAuthor : string.Empty;
-		}
+		nameInputField.text = shipName != null ? shipName : string.Empty;
+		authorInputField.text = shipAuthor != null ? shipAuthor : string.Empty;
 		RefreshHull();
 	}
 
 	void RefreshHull() {
-		if (hullImage != null && hullPlan != null && hullPlan.Length > 0) {
+		if (hullPlan != null && hullPlan.Length > 0) {
 			hullImage.sprite = BuildShipData.CreateIcon(hullPlan);
 		}
 	}

@@ -15,12 +15,8 @@ public class GameControls : MonoBehaviour {
 	/// <summary>The in-game menu (its save/load pages are SaveLoadMenuManagers inside it).</summary>
 	public MenuManager menuManager;
 
-	/// <summary>True while the pointer is over a UI panel, or over the menu; the map takes no input then.</summary>
-	public bool overUI;
-	public bool overMenuUI;
-
 	/// <summary>The largest brush size of the map editor's field brush.</summary>
-	public int MAX_FIELD_SIZE = 20;
+	const int MAX_FIELD_SIZE = 20;
 
 	/// <summary>
 	/// Drops the selection: the selected unit and any selected ship. With closePanels the in-game
@@ -154,12 +150,11 @@ public class GameControls : MonoBehaviour {
 		return Mathf.Clamp(size, 0, MAX_FIELD_SIZE);
 	}
 
+	// Pointer input over the map is the engine's part here; leaving the UI changes nothing.
 	public void OutUI() {
-		overUI = false;
 	}
 
 	public void OutMenuUI() {
-		overMenuUI = false;
 	}
 
 	/// <summary>The map editor's inventory: a design chosen in the ship browser joins the build list.</summary>
@@ -180,11 +175,5 @@ public class GameControls : MonoBehaviour {
 			m.Init(GameSpace.instance.missionGUID, GameSpace.category, GameSpace.heapID);
 		}
 		menuManager.gameObject.SetActive(true);
-		overMenuUI = true;
-	}
-
-	public void HideMenu() {
-		menuManager.gameObject.SetActive(false);
-		OutMenuUI();
 	}
 }

@@ -80,7 +80,7 @@ public class GameSpace : MonoBehaviour {
 
 	/// <summary>
 	/// Names the mission's saves: the map's GUID, or the embedded mission's name (which is also its
-	/// name for the completion stats). Heap missions are saved by heapID instead (GetSaveUID).
+	/// name for the completion stats). Heap missions are saved by heapID instead.
 	/// </summary>
 	public string missionGUID;
 	public string missionName;
@@ -413,14 +413,6 @@ public class GameSpace : MonoBehaviour {
 		TagString.WriteString(stream, "root");
 		root.writeTag(stream);
 		return stream.ToArray();
-	}
-
-	/// <summary>The folder name of the mission's saves, as the save menus work it out.</summary>
-	public string GetSaveUID() {
-		if (category == CATEGORY.HEAP && heapID >= 0) {
-			return heapID.ToString();
-		}
-		return missionGUID;
 	}
 
 	/// <summary>The unit with this UID if it is a module (a command module is one), or null.</summary>

@@ -60,9 +60,7 @@ public class HullSection {
 		}
 	}
 
-	public CommandModule commandModule;
 	public ShipPlan plan;
-	public HullType hullType;
 	public int bodyPlanX;
 	public int bodyPlanY;
 	/// <summary>Radians, the command module's z rotation.</summary>
@@ -73,29 +71,19 @@ public class HullSection {
 	public bool overBluePlasma;
 	public float buildCost;
 	public float builtAmt;
-	public float maxHealth;
-	public float health;
 	public bool isBuilding;
 	public bool dead;
 	public Module occupyingModule;
-	/// <summary>Energy delivered since the last UpdateHullSections.</summary>
-	public float energyBits;
-	public bool showBuildIndicator;
 
 	public HullSection(CommandModule cm, ShipPlan plan, int x, int y, HullType type, Vector3 position) {
-		this.commandModule = cm;
 		this.plan = plan;
 		this.bodyPlanX = x;
 		this.bodyPlanY = y;
-		this.hullType = type;
 		this.position = position;
 		this.lastPosition = position;
-		GetBuildCostAndHealth(type, out buildCost, out maxHealth);
-		builtAmt = 0;
-		health = 0;
+		GetBuildCostAndHealth(type, out buildCost, out _);
 		// A section that costs nothing is whole at once.
 		isBuilding = buildCost > 0;
-		if (!isBuilding) health = maxHealth;
 	}
 
 	/// <summary>The energy still needed to finish it; 0 once whole.</summary>
@@ -110,23 +98,19 @@ public class HullSection {
 		if (needed <= 0 || amt <= 0) return 0;
 		float used = Mathf.Min(amt, needed);
 		builtAmt += used;
-		energyBits += used;
-		health = maxHealth * builtAmt / buildCost;
 		if (builtAmt >= buildCost) {
 			builtAmt = buildCost;
-			health = maxHealth;
 			isBuilding = false;
 			dead = false;
 		}
 		return used;
 	}
 
+	// The build indicator and the energy bits are drawn by the engine's art, which is not here.
 	public void ShowHullBuildIndicator() {
-		showBuildIndicator = isBuilding;
 	}
 
 	public void ClearEnergyBits() {
-		energyBits = 0;
 	}
 
 	/// <summary>
@@ -139,8 +123,6 @@ public class HullSection {
 			occupyingModule = null;
 		}
 		dead = true;
-		energyBits = 0;
-		health = 0;
 		if (permanent) {
 			isBuilding = false;
 			HullSection[,] sections = plan.GetHullSections();
@@ -152,7 +134,6 @@ public class HullSection {
 			isBuilding = buildCost > 0;
 			if (!isBuilding) {
 				dead = false;
-				health = maxHealth;
 			}
 		}
 	}
@@ -160,7 +141,6 @@ public class HullSection {
 	/// <summary>The plan puts the section back at "x", "y"; the rest is its build state.</summary>
 	public void ReadData(Tag tag) {
 		builtAmt = (float)tag["b"];
-		health = (float)tag["hl"];
 		isBuilding = (byte)tag["ib"] != 0;
 		dead = (byte)tag["d"] != 0;
 	}
@@ -170,7 +150,6 @@ public class HullSection {
 		tag.Add("x", new TagInt(bodyPlanX));
 		tag.Add("y", new TagInt(bodyPlanY));
 		tag.Add("b", new TagFloat(builtAmt));
-		tag.Add("hl", new TagFloat(health));
 		tag.Add("ib", new TagByte(isBuilding ? (byte)1 : (byte)0));
 		tag.Add("d", new TagByte(dead ? (byte)1 : (byte)0));
 		return tag;

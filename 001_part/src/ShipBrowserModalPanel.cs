@@ -24,15 +24,9 @@ public class ShipBrowserModalPanel : MonoBehaviour {
 	/// </summary>
 	void WireButtons() {
 		buttonsWired = true;
-		if (yesButton != null) {
-			yesButton.onClick.AddListener(YesClicked);
-		}
-		if (noButton != null) {
-			noButton.onClick.AddListener(NoClicked);
-		}
-		if (okButton != null) {
-			okButton.onClick.AddListener(OKClicked);
-		}
+		yesButton.onClick.AddListener(YesClicked);
+		noButton.onClick.AddListener(NoClicked);
+		okButton.onClick.AddListener(OKClicked);
 	}
 
 	public void ShowMessage(string message, DIALOG_MODE mode) {
@@ -48,18 +42,10 @@ public class ShipBrowserModalPanel : MonoBehaviour {
 		}
 		this.data = data;
 		this.callback = callback;
-		if (messageText != null) {
-			messageText.text = message;
-		}
-		if (yesButton != null) {
-			yesButton.gameObject.SetActive(mode == DIALOG_MODE.YESNO);
-		}
-		if (noButton != null) {
-			noButton.gameObject.SetActive(mode == DIALOG_MODE.YESNO);
-		}
-		if (okButton != null) {
-			okButton.gameObject.SetActive(mode == DIALOG_MODE.OK);
-		}
+		messageText.text = message;
+		yesButton.gameObject.SetActive(mode == DIALOG_MODE.YESNO);
+		noButton.gameObject.SetActive(mode == DIALOG_MODE.YESNO);
+		okButton.gameObject.SetActive(mode == DIALOG_MODE.OK);
 		gameObject.SetActive(true);
 	}
 

@@ -44,9 +44,7 @@ public class ShipEntry : MonoBehaviour {
 		}
 		if (file != null) {
 			text.text = Path.GetFileNameWithoutExtension(file.Name);
-			if (dateText != null) {
-				dateText.text = file.LastWriteTime.ToString("yyyy-MM-dd HH:mm");
-			}
+			dateText.text = file.LastWriteTime.ToString("yyyy-MM-dd HH:mm");
 		}
 		LoadItem();
 		RefreshIcon();
@@ -56,7 +54,7 @@ public class ShipEntry : MonoBehaviour {
 	/// Loads the row's design into its BuildShipItem unless the panel has done so already.
 	/// </summary>
 	void LoadItem() {
-		if (bsi == null || bsi.hullPlan != null) {
+		if (bsi.hullPlan != null) {
 			return;
 		}
 		if (file != null) {
@@ -67,9 +65,6 @@ public class ShipEntry : MonoBehaviour {
 	}
 
 	public void RefreshIcon() {
-		if (icon == null || bsi == null) {
-			return;
-		}
 		int[,] hullPlan = bsi.hullPlan;
 		if (hullPlan != null && hullPlan.Length > 0) {
 			icon.sprite = BuildShipData.CreateIcon(hullPlan);
@@ -77,18 +72,12 @@ public class ShipEntry : MonoBehaviour {
 	}
 
 	public void OnRowClicked() {
-		ShipBrowserPanel panel = GetPanel();
-		if (panel != null) {
-			LoadItem();
-			panel.ShipRowClicked(this);
-		}
+		LoadItem();
+		GetPanel().ShipRowClicked(this);
 	}
 
 	public void OnDeleteClicked() {
-		ShipBrowserPanel panel = GetPanel();
-		if (panel != null) {
-			panel.DeleteShip(this);
-		}
+		GetPanel().DeleteShip(this);
 	}
 
 	public void DestroyShipEntry() {

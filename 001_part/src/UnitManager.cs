@@ -141,34 +141,20 @@ public class UnitManager : MonoBehaviour {
 	}
 
 	public virtual void ReadData(Tag tag) {
-		TagCompound c = (TagCompound)tag;
 		UID = (int)tag["uid"];
-		if (c.Contains("ux")) {
-			transform.position = new Vector3((float)tag["ux"], (float)tag["uy"], (float)tag["uz"]);
-		}
-		UpdateCell();
-		if (c.Contains("gx")) {
-			gameSpaceX = (int)tag["gx"];
-			gameSpaceY = (int)tag["gy"];
-		}
+		transform.position = new Vector3((float)tag["ux"], (float)tag["uy"], (float)tag["uz"]);
+		gameSpaceX = (int)tag["gx"];
+		gameSpaceY = (int)tag["gy"];
 		lastGameSpaceX = gameSpaceX;
 		lastGameSpaceY = gameSpaceY;
-		if (c.Contains("umh"))
-			maxHealth = (float)tag["umh"];
-		if (c.Contains("uh"))
-			health = (float)tag["uh"];
-		if (c.Contains("ue"))
-			enemy = (byte)tag["ue"] != 0;
-		if (c.Contains("ult"))
-			latheCanTarget = (byte)tag["ult"] != 0;
-		if (c.Contains("ug"))
-			isGoal = (byte)tag["ug"] != 0;
-		if (c.Contains("ub"))
-			isBuilding = (byte)tag["ub"] != 0;
-		if (c.Contains("uc"))
-			updateCount = (int)tag["uc"];
-		if (c.Contains("upc"))
-			particleCreationCount = (int)tag["upc"];
+		maxHealth = (float)tag["umh"];
+		health = (float)tag["uh"];
+		enemy = (byte)tag["ue"] != 0;
+		latheCanTarget = (byte)tag["ult"] != 0;
+		isGoal = (byte)tag["ug"] != 0;
+		isBuilding = (byte)tag["ub"] != 0;
+		updateCount = (int)tag["uc"];
+		particleCreationCount = (int)tag["upc"];
 	}
 
 	public virtual void ReadDataLate() {

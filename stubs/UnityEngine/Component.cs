@@ -14,8 +14,6 @@ namespace UnityEngine {
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(Type type) => go.GetComponent(type);
-		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>() => go.tr.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() => go.tr.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => go.tr.GetComponentsInChildren<T>(includeInactive);
@@ -49,9 +47,6 @@ namespace UnityEngine {
 			EngineHost.AddInvoke(this, methodName, time);
 		}
 
-		public void CancelInvoke() { EngineHost.CancelInvokes(this, null); }
-		public void CancelInvoke(string methodName) { EngineHost.CancelInvokes(this, methodName); }
-
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			return EngineHost.StartCoroutine(this, routine);
 		}
@@ -65,9 +60,5 @@ namespace UnityEngine {
 			}
 			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
-
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

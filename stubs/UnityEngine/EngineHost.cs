@@ -32,7 +32,6 @@ namespace UnityEngine {
 			Time.frameCount++;
 			now += deltaTime;
 			Time.deltaTime = deltaTime;
-			Time.time = (float)now;
 			List<MonoBehaviour> scripts = new List<MonoBehaviour>();
 			foreach (GameObject go in objects.ToArray())
 				foreach (Component c in go.components.ToArray())
@@ -67,7 +66,6 @@ namespace UnityEngine {
 				destroyQueue.RemoveAt(0);
 				DestroyNow(o);
 			}
-			Input.EndFrame();
 		}
 
 		static bool Live(MonoBehaviour mb) => !mb.destroyed && mb.isActiveAndEnabled;
@@ -84,7 +82,6 @@ namespace UnityEngine {
 			coroutines.Clear();
 			errors.Clear();
 			now = 0;
-			Time.time = 0;
 			Time.frameCount = 0;
 			lastLoadedScene = null;
 			Input.Clear();
@@ -106,10 +103,6 @@ namespace UnityEngine {
 
 		internal static void AddInvoke(MonoBehaviour target, string method, float delay) {
 			invokes.Add(new PendingInvoke { target = target, method = method, due = now + delay });
-		}
-
-		internal static void CancelInvokes(MonoBehaviour target, string method) {
-			invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
@@ -160,7 +153,6 @@ namespace UnityEngine {
 		static void EndScript(MonoBehaviour mb) {
 			Lifecycle.Disable(mb);
 			StopCoroutines(mb);
-			CancelInvokes(mb, null);
 			if (mb.awoken) Lifecycle.Send(mb, "OnDestroy");
 		}
 	}

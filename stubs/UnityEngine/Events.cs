@@ -17,14 +17,7 @@ namespace UnityEngine.Events {
 			if (d != null) listeners.AddRange(d.GetInvocationList());
 		}
 
-		protected void Remove(Delegate d) {
-			int i = listeners.FindLastIndex(l => l.Equals(d));
-			if (i >= 0) listeners.RemoveAt(i);
-		}
-
 		protected Delegate[] Snapshot() => listeners.ToArray();
-
-		public void RemoveAllListeners() { listeners.Clear(); }
 
 		internal UnityEventBase CloneRemapped(Dictionary<object, object> map) {
 			UnityEventBase copy = (UnityEventBase)MemberwiseClone();
@@ -41,7 +34,6 @@ namespace UnityEngine.Events {
 	[Serializable]
 	public class UnityEvent : UnityEventBase {
 		public void AddListener(UnityAction call) { Add(call); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
 		public void Invoke() {
 			foreach (Delegate d in Snapshot()) ((UnityAction)d)();
 		}
@@ -50,7 +42,6 @@ namespace UnityEngine.Events {
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase {
 		public void AddListener(UnityAction<T0> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0) {
 			foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
 		}
@@ -59,7 +50,6 @@ namespace UnityEngine.Events {
 	[Serializable]
 	public class UnityEvent<T0, T1, T2> : UnityEventBase {
 		public void AddListener(UnityAction<T0, T1, T2> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2> call) { Remove(call); }
 		public void Invoke(T0 arg0, T1 arg1, T2 arg2) {
 			foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
 		}

@@ -87,13 +87,6 @@ namespace UnityEngine {
 			return null;
 		}
 
-		public T[] GetComponents<T>() {
-			List<T> list = new List<T>();
-			foreach (Component c in components)
-				if (c is T t) list.Add(t);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>() => tr.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() => tr.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => tr.GetComponentsInChildren<T>(includeInactive);

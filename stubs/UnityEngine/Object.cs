@@ -44,17 +44,6 @@ namespace UnityEngine {
 			if (!IsNull(obj)) EngineHost.DestroyNow(obj);
 		}
 
-		public static void DontDestroyOnLoad(Object obj) { }
-
-		/// <summary>The first active component of type T, or null.</summary>
-		public static T FindObjectOfType<T>() where T : Object {
-			foreach (GameObject go in EngineHost.Objects())
-				if (go.activeInHierarchy)
-					foreach (Component c in go.components)
-						if (c is T t && !c.destroyed) return t;
-			return null;
-		}
-
 		public static T[] FindObjectsOfType<T>() where T : Object {
 			List<T> list = new List<T>();
 			foreach (GameObject go in EngineHost.Objects())

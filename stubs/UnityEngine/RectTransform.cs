@@ -10,9 +10,6 @@ namespace UnityEngine {
 		Vector2 pivotV = new Vector2(0.5f, 0.5f);
 		Vector2 sizeDeltaV = new Vector2(100, 100);
 
-		public Vector2 anchorMin { get { return anchorMinV; } set { anchorMinV = value; SizeChanged(); } }
-		public Vector2 anchorMax { get { return anchorMaxV; } set { anchorMaxV = value; SizeChanged(); } }
-		public Vector2 pivot { get { return pivotV; } set { pivotV = value; SizeChanged(); } }
 		public Vector2 sizeDelta { get { return sizeDeltaV; } set { sizeDeltaV = value; SizeChanged(); } }
 
 		internal override void CopyPlacement(Transform t) {
@@ -71,14 +68,6 @@ namespace UnityEngine {
 				anchoredPosition = ap + Vector2.Scale(offset, pivotV);
 				SizeChanged();
 			}
-		}
-
-		public void SetSizeWithCurrentAnchors(int axis, float size) {
-			Rect pr = ParentRect;
-			Vector2 sd = sizeDeltaV;
-			if (axis == 0) sd.x = size - pr.width * (anchorMaxV.x - anchorMinV.x);
-			else sd.y = size - pr.height * (anchorMaxV.y - anchorMinV.y);
-			sizeDelta = sd;
 		}
 
 		/// <summary>Fills bottom-left, top-left, top-right, bottom-right in world space, on the canvas plane z = 1.</summary>

@@ -11,10 +11,5 @@ namespace UnityEngine {
 			localPoint = new Vector2(p.x, p.y);
 			return true;
 		}
-
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) {
-			ScreenPointToLocalPointInRectangle(rect, screenPoint, null, out Vector2 local);
-			return rect.rect.Contains(local);
-		}
 	}
 }

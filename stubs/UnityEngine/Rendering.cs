@@ -61,7 +61,6 @@ namespace UnityEngine {
 
 	public sealed class Light : Behaviour {
 		[field: SerializeField] public Color color { get; set; } = Color.white;
-		[field: SerializeField] public float intensity { get; set; } = 1;
 	}
 
 	public sealed class Camera : Behaviour {

@@ -9,14 +9,12 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
 		public static void LogException(Exception e) { Console.Error.WriteLine(e); }
 	}
 
 	public static class Time {
 		public static float deltaTime { get; internal set; } = 1f / 30f;
-		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
 	}
 
@@ -25,7 +23,7 @@ namespace UnityEngine {
 		public static int width { get; private set; } = 1920;
 		public static int height { get; private set; } = 1080;
 		public static bool fullScreen { get; set; }
-		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+		public static Resolution currentResolution => new Resolution { width = width, height = height };
 
 		public static void SetResolution(int w, int h, bool fullscreen) {
 			width = w;
@@ -34,19 +32,12 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum KeyCode {
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
-		Mouse0 = 323, Mouse1, Mouse2
-	}
+	public enum KeyCode { RightShift = 303, LeftShift = 304 }
 
-	/// <summary>Mouse and keys as the host sets them; "Down"/"Up" compare with the previous frame.</summary>
+	/// <summary>Mouse and keys as the host sets them.</summary>
 	public static class Input {
-		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), lastKeys = new HashSet<KeyCode>();
-		static readonly bool[] buttons = new bool[3], lastButtons = new bool[3];
+		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+		static readonly bool[] buttons = new bool[3];
 
 		public static Vector3 mousePosition { get; set; }
 
@@ -54,24 +45,11 @@ namespace UnityEngine {
 		public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
 
 		public static bool GetMouseButton(int button) => buttons[button];
-		public static bool GetMouseButtonDown(int button) => buttons[button] && !lastButtons[button];
-		public static bool GetMouseButtonUp(int button) => !buttons[button] && lastButtons[button];
 		public static bool GetKey(KeyCode key) => keys.Contains(key);
-		public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !lastKeys.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => !keys.Contains(key) && lastKeys.Contains(key);
-
-		/// <summary>Called by the frame loop at the end of each frame: the current state becomes the previous one.</summary>
-		internal static void EndFrame() {
-			lastKeys.Clear();
-			lastKeys.UnionWith(keys);
-			Array.Copy(buttons, lastButtons, buttons.Length);
-		}
 
 		internal static void Clear() {
 			keys.Clear();
-			lastKeys.Clear();
 			Array.Clear(buttons);
-			Array.Clear(lastButtons);
 			mousePosition = Vector3.zero;
 		}
 	}
@@ -105,17 +83,13 @@ namespace UnityEngine {
 		}
 
 		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static string GetString(string key) => GetString(key, "");
-		public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out string v) ? v : defaultValue;
-		public static int GetInt(string key) => GetInt(key, 0);
-		public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
-		public static float GetFloat(string key) => Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : 0;
+		public static string GetString(string key) => Values.TryGetValue(key, out string v) ? v : "";
+		public static int GetInt(string key) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : 0;
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static void SetInt(string key, int value) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 
-		public static void Save() {
+		static void Save() {
 			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
 			List<string> lines = new List<string>();
 			foreach (KeyValuePair<string, string> kv in Values) lines.Add(Encode(kv.Key) + " " + Encode(kv.Value));
@@ -136,11 +110,7 @@ namespace UnityEngine {
 
 		public static T Load<T>(string path) where T : Object => Load(path) as T;
 
-		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-	}
-
-	public class AsyncOperation : YieldInstruction {
-		public bool isDone => true;
+		public static void UnloadUnusedAssets() { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

@@ -27,11 +27,9 @@ namespace UnityEngine {
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) {
 			w = width;
 			h = height;
-			this.format = format;
 			pixels = new Color32[w * h];
 		}
 
-		public TextureFormat format { get; private set; }
 		public override int width { get { return w; } set { } }
 		public override int height { get { return h; } set { } }
 
@@ -125,14 +123,8 @@ namespace UnityEngine {
 
 	public class Sprite : Object {
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) {
-			if (rect.x < 0 || rect.y < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
-				throw new ArgumentException("Could not create sprite: the rect is outside the texture.");
-			return new Sprite { texture = texture, rect = rect, pivot = pivot };
-		}
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
 	}
 
 	public class TextAsset : Object {

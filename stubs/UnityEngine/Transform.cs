@@ -29,7 +29,6 @@ namespace UnityEngine {
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
-		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
 
 		public Vector3 position {
 			get { return parentT == null ? localPosition : parentT.TransformPoint(localPosition); }
@@ -53,11 +52,7 @@ namespace UnityEngine {
 			return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
 		}
 
-		public void Translate(Vector3 v) { position = position + v; }
-
 		public Transform parent { get { return parentT; } set { SetParent(value); } }
-
-		public Transform root => parentT == null ? this : parentT.root;
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 
@@ -80,27 +75,7 @@ namespace UnityEngine {
 			Lifecycle.ActiveChanged(go, was);
 		}
 
-		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-		public void SetAsLastSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Add(this); } }
-		public void SetAsFirstSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(0, this); } }
-
-		/// <summary>A direct child by name, or a path of names separated by '/'.</summary>
-		public Transform Find(string n) {
-			Transform t = this;
-			foreach (string part in n.Split('/')) {
-				t = t.children.Find(c => c.name == part);
-				if (t == null) return null;
-			}
-			return t;
-		}
-
-		public bool IsChildOf(Transform p) {
-			for (Transform t = this; t != null; t = t.parentT)
-				if (t == p) return true;
-			return false;
-		}
 
 		/// <summary>Walks a copy of the direct children, so destroying them inside the loop is safe.</summary>
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();

@@ -16,21 +16,17 @@ namespace UnityEngine.UI {
 
 		/// <summary>A null set reads back as "".</summary>
 		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-		[field: SerializeField] public int fontSize { get; set; } = 14;
 	}
 
 	public class Image : Graphic {
 		[field: SerializeField] public Sprite sprite { get; set; }
-		[field: SerializeField] public float fillAmount { get; set; } = 1;
 	}
 
 	public class RawImage : Graphic {
 		[field: SerializeField] public Texture texture { get; set; }
 	}
 
-	public class Selectable : MonoBehaviour {
-		[field: SerializeField] public bool interactable { get; set; } = true;
-	}
+	public class Selectable : MonoBehaviour { }
 
 	public class Button : Selectable {
 		[Serializable]
@@ -45,18 +41,14 @@ namespace UnityEngine.UI {
 		public class SliderEvent : UnityEvent<float> { }
 
 		[SerializeField] float m_Value;
-		[field: SerializeField] public float minValue { get; set; } = 0;
-		[field: SerializeField] public float maxValue { get; set; } = 1;
-		[field: SerializeField] public bool wholeNumbers { get; set; }
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-		/// <summary>Clamped to min..max (rounded with wholeNumbers); a change raises onValueChanged.</summary>
+		/// <summary>Clamped to 0..1; a change raises onValueChanged.</summary>
 		public float value {
 			get { return m_Value; }
 			set {
-				float v = Mathf.Clamp(value, minValue, maxValue);
-				if (wholeNumbers) v = Mathf.Round(v);
+				float v = Mathf.Clamp01(value);
 				if (v == m_Value) return;
 				m_Value = v;
 				m_OnValueChanged.Invoke(v);
@@ -109,7 +101,7 @@ namespace UnityEngine.UI {
 			[SerializeField] string m_Text;
 			public OptionData() { }
 			public OptionData(string text) { m_Text = text; }
-			public string text { get { return m_Text; } set { m_Text = value; } }
+			public string text => m_Text;
 		}
 
 		[Serializable]
@@ -132,9 +124,5 @@ namespace UnityEngine.UI {
 				m_OnValueChanged.Invoke(v);
 			}
 		}
-
-		public void ClearOptions() { m_Options.Clear(); }
-		public void AddOptions(List<string> options) { foreach (string s in options) m_Options.Add(new OptionData(s)); }
-		public void RefreshShownValue() { }
 	}
 }
