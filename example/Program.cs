@@ -30,6 +30,8 @@ static class Program {
 		}
 
 		GameScene.Register();
+		// The main menu reads the settings before any mission starts (MainMenu.Awake); this host starts from here.
+		GameSettings.Read();
 		if (seed != null) {
 			ProceduralMap map = new ProceduralMap(null);
 			map.settings.mapLandSeed = seed.Value;

@@ -10,6 +10,11 @@ public class MainMenu : MonoBehaviour {
 
 	public CNPanel cnPanel;
 
+	/// <summary>The main menu is the game's first screen: the player's settings are read here.</summary>
+	void Awake() {
+		GameSettings.Read();
+	}
+
 	public void ShowCorporateName(bool show) {
 		cnPanel.gameObject.SetActive(show);
 	}
