@@ -30,7 +30,6 @@ public class Bonds : MonoBehaviour {
 		TagCompound tag = new TagCompound();
 		TagList list = new TagList(10);
 		foreach (Bond bond in bonds) {
-			if (!bond.a.alive || !bond.b.alive) continue;
 			TagCompound t = new TagCompound();
 			t.Add("a", new TagInt(bond.a.UID));
 			t.Add("b", new TagInt(bond.b.UID));
@@ -44,13 +43,12 @@ public class Bonds : MonoBehaviour {
 		return tag;
 	}
 
-	/// <summary>Particles must be loaded first; bonds whose particles are missing are dropped.</summary>
+	/// <summary>Particles must be loaded first.</summary>
 	public void ReadData(Tag tag) {
 		bonds.Clear();
 		foreach (Tag t in (TagList)tag["l"]) {
 			Particle a = Particles.instance.GetParticleByUIDLoad((int)t["a"]);
 			Particle b = Particles.instance.GetParticleByUIDLoad((int)t["b"]);
-			if (a == null || b == null) continue;
 			Bond bond = CreateBond(a, b, (byte)t["v"] != 0, (float)t["r"]);
 			bond.STIFFNESS = (float)t["s"];
 			bond.breakOnStretch = (byte)t["bs"] != 0;

@@ -61,7 +61,7 @@ public class MissionMakerManager : MonoBehaviour {
 	/// </summary>
 	public void RefreshIfChanged() {
 		byte[] data = map.settings.GetEncodingData();
-		if (builtSettings != null && ((ReadOnlySpan<byte>)data).SequenceEqual(builtSettings)) {
+		if (((ReadOnlySpan<byte>)data).SequenceEqual(builtSettings)) {
 			return;
 		}
 		builtSettings = data;

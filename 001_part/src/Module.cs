@@ -24,7 +24,6 @@ public class Module : UnitManager {
 			return null;
 		}
 		GameObject go = new GameObject(typeName);
-		go.transform.position = Vector3.zero;
 		Module m = go.AddComponent<Module>();
 		m.moduleType = mt;
 		return go;
@@ -48,11 +47,9 @@ public class Module : UnitManager {
 		int h = ShipPlan.GetModuleHeight(moduleType);
 		for (int y = locY; y < locY + h; y++) {
 			for (int x = locX; x < locX + w; x++) {
-				if (x >= 0 && y >= 0 && x < sections.GetLength(0) && y < sections.GetLength(1)) {
-					HullSection hs = sections[x, y];
-					if (hs != null && hs.occupyingModule == from) {
-						hs.occupyingModule = to;
-					}
+				HullSection hs = sections[x, y];
+				if (hs != null && hs.occupyingModule == from) {
+					hs.occupyingModule = to;
 				}
 			}
 		}
@@ -60,7 +57,7 @@ public class Module : UnitManager {
 
 	/// <summary>Builds with up to amt energy and returns what it used.</summary>
 	public float AddEnergy(float amt) {
-		if (!isBuilding || amt <= 0) return 0;
+		if (!isBuilding) return 0;
 		float used = Mathf.Min(amt, BUILD_COST - builtAmt);
 		builtAmt += used;
 		if (builtAmt >= BUILD_COST) {

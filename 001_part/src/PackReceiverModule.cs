@@ -13,7 +13,7 @@ public class PackReceiverModule : Module {
 	public override void GameUpdate() {
 		base.GameUpdate();
 		CommandModule cm = commandModule;
-		if (cm == null || cm.dead || cm.isBuilding || cm.stunTicks > 0 || cm.shipPlan == null) return;
+		if (cm.dead || cm.isBuilding || cm.stunTicks > 0 || cm.shipPlan == null) return;
 		float rate = RECEIVE_RATE;
 		if (cm.enemy && cm.shipPlan.ENEMY_ENERGY_PROD_RATE > 0) {
 			rate = cm.shipPlan.ENEMY_ENERGY_PROD_RATE;

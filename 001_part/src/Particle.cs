@@ -143,7 +143,7 @@ public class Particle {
 
 		velocity *= DAMPING;
 		float speed = velocity.magnitude;
-		if (speed > MAX_DELTA && speed > 0) {
+		if (speed > MAX_DELTA) {
 			velocity *= MAX_DELTA / speed;
 		}
 		position += velocity;

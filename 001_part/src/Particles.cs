@@ -56,9 +56,7 @@ public class Particles : MonoBehaviour {
 		p.health = GameSpace.instance.particle0Health;
 		particles[p.index] = p;
 		byUID[p.UID] = p;
-		if (owner != null) {
-			owner.particleCreationCount++;
-		}
+		owner.particleCreationCount++;
 		return p;
 	}
 
@@ -69,7 +67,6 @@ public class Particles : MonoBehaviour {
 
 	/// <summary>Returns the particle's slot to the pool. Its bonds go on Bonds' next tick.</summary>
 	public void DestroyParticle(Particle p) {
-		if (!p.alive) return;
 		p.alive = false;
 		particles[p.index] = null;
 		byUID.Remove(p.UID);
@@ -78,9 +75,7 @@ public class Particles : MonoBehaviour {
 
 	/// <summary>The live particle with this UID (after a load, the saved UID), or null.</summary>
 	public Particle GetParticleByUIDLoad(int uid) {
-		Particle p;
-		if (byUID.TryGetValue(uid, out p)) return p;
-		return null;
+		return byUID.GetValueOrDefault(uid);
 	}
 
 	void ResolveLinks() {
@@ -123,7 +118,6 @@ public class Particles : MonoBehaviour {
 		Clear();
 		nextUID = (int)tag["n"];
 		foreach (Tag pTag in (TagList)tag["l"]) {
-			if (quadStack.Count == 0) break;
 			Particle p = new Particle();
 			p.ReadData(pTag);
 			p.index = quadStack.Pop();

@@ -61,9 +61,6 @@ public class ProceduralMapSettings {
 	public int playerEmitterRate; // emissions per second; 0 or less gives one a second
 	public int ampGemFactory; // the factory's most gems; 0 places no factory
 
-	public ProceduralMapSettings() {
-	}
-
 	/// <summary>
 	/// Sets every setting to its default. With newSeeds the three seeds are drawn afresh, so each new mission
 	/// maker starts on a different map; without it the seeds are kept.

@@ -16,11 +16,10 @@ public class Stunner : UnitManager {
 	public int STUN_TICKS = 150;
 
 	public UnitManager target;
-	int targetUID = -1;
+	int targetUID;
 
 	/// <summary>A random live command module whose side is the given one, or null if there is none.</summary>
 	public static object FindTarget(bool side) {
-		if (GameSpace.instance == null) return null;
 		List<CommandModule> candidates = new List<CommandModule>();
 		foreach (CommandModule cm in GameSpace.instance.commandModules) {
 			if (!cm.dead && cm.enemy == side) candidates.Add(cm);
@@ -70,7 +69,7 @@ public class Stunner : UnitManager {
 	/// <summary>The target is looked up once every unit is loaded.</summary>
 	public override void ReadDataLate() {
 		base.ReadDataLate();
-		target = targetUID >= 0 ? UnitManager.GetUnitByUID(targetUID) : null;
+		target = UnitManager.GetUnitByUID(targetUID);
 	}
 
 	/// <summary>Adds "tg", the target's UID (-1 for none), to UnitManager's keys.</summary>

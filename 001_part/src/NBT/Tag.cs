@@ -48,19 +48,19 @@ namespace NBT.Tags {
 			case TAG_BYTE: return new TagByte(ReadFully(stream, 1)[0]);
 			case TAG_INT: return new TagInt(ReadInt(stream));
 			case TAG_FLOAT: return new TagFloat(ReadFloat(stream));
-			case TAG_BYTE_ARRAY: return new TagByteArray(ReadFully(stream, ReadLength(stream)));
+			case TAG_BYTE_ARRAY: return new TagByteArray(ReadFully(stream, ReadInt(stream)));
 			case TAG_STRING: return new TagString(TagString.ReadString(stream));
 			case TAG_LIST: return new TagList(stream);
 			case TAG_COMPOUND: return new TagCompound(stream);
 			case TAG_INT_ARRAY: {
-				int[] values = new int[ReadLength(stream)];
+				int[] values = new int[ReadInt(stream)];
 				for (int i = 0; i < values.Length; i++) {
 					values[i] = ReadInt(stream);
 				}
 				return new TagIntArray(values);
 			}
 			case TAG_VECTOR3_ARRAY: {
-				Vector3[] values = new Vector3[ReadLength(stream)];
+				Vector3[] values = new Vector3[ReadInt(stream)];
 				for (int i = 0; i < values.Length; i++) {
 					float x = ReadFloat(stream);
 					float y = ReadFloat(stream);
@@ -92,15 +92,6 @@ namespace NBT.Tags {
 
 		protected static float ReadFloat(Stream stream) {
 			return BinaryPrimitives.ReadSingleBigEndian(ReadFully(stream, 4));
-		}
-
-		/// <summary>An array or list length; a negative one means damaged data.</summary>
-		protected static int ReadLength(Stream stream) {
-			int length = ReadInt(stream);
-			if (length < 0) {
-				throw new InvalidDataException("Negative length " + length);
-			}
-			return length;
 		}
 
 		/// <summary>Reads exactly count bytes, or throws at the end of the stream.</summary>

@@ -19,9 +19,6 @@ namespace NBT.Tags {
 		public TagCompound(Stream stream) {
 			while (true) {
 				int type = stream.ReadByte();
-				if (type < 0) {
-					throw new EndOfStreamException("Compound not closed");
-				}
 				if (type == TAG_END) {
 					break;
 				}

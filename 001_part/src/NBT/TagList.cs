@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -9,7 +8,7 @@ namespace NBT.Tags {
 	/// Unnamed tags of one type: the element type id, an int count, then the payloads.
 	/// </summary>
 	public class TagList : Tag, IEnumerable<Tag> {
-		public int elementType;
+		private int elementType;
 		private List<Tag> items = new List<Tag>();
 
 		public TagList(int elementType) {
@@ -19,7 +18,7 @@ namespace NBT.Tags {
 		/// <summary>Reads the payload.</summary>
 		internal TagList(Stream stream) {
 			elementType = ReadFully(stream, 1)[0];
-			int count = ReadLength(stream);
+			int count = ReadInt(stream);
 			for (int i = 0; i < count; i++) {
 				items.Add(ReadPayload((byte)elementType, stream));
 			}
@@ -28,9 +27,6 @@ namespace NBT.Tags {
 		public override byte tagType { get { return TAG_LIST; } }
 
 		public void Add(Tag tag) {
-			if (tag.tagType != elementType) {
-				throw new ArgumentException("List of type " + elementType + " cannot hold type " + tag.tagType);
-			}
 			items.Add(tag);
 		}
 

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Text;
 
@@ -22,9 +21,6 @@ namespace NBT.Tags {
 
 		public static void WriteString(Stream stream, string s) {
 			byte[] bytes = Encoding.UTF8.GetBytes(s ?? string.Empty);
-			if (bytes.Length > ushort.MaxValue) {
-				throw new ArgumentException("String too long for a tag: " + bytes.Length + " bytes");
-			}
 			stream.WriteByte((byte)(bytes.Length >> 8));
 			stream.WriteByte((byte)bytes.Length);
 			stream.Write(bytes, 0, bytes.Length);
