@@ -6,8 +6,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The host's part of the "GameSpace" scene: builds the objects the engine would load from the scene file
-/// (the GameSpace object with its parts, the cameras, the canvases with the build panel, ship info panel,
-/// opening panel with its ship editor, the in-game ship editor and menu) and the prefabs the scripts
+/// (the GameSpace object with its parts and effect pool, the cameras, the canvases with the build panel, ship info
+/// panel, character panel, opening panel with its ship editor, the in-game ship editor and menu) and the prefabs the scripts
 /// instantiate. The art is blank: each UI reference a script holds is a bare UI object of the right kind.
 /// </summary>
 public static class GameScene {
@@ -70,6 +70,11 @@ public static class GameScene {
 		gs.buildPanel = Child(flat, "BuildPanel", true).AddComponent<BuildPanel>();
 		gs.buildPanel.buildShipButtonPrefab = BuildShipButtonPrefab(prefabs);
 		controls.shipInfoPanel = ShipInfoPanel(flat);
+		controls.characterPanel = Child(flat, "CharacterPanel", true).AddComponent<CharacterPanel>();
+		FillUI(controls.characterPanel);
+		controls.characterPanel.gameObject.SetActive(false);
+		gs.effectPool = Child(root, "EffectPool", false).AddComponent<EffectPool>();
+		gs.effectPool.effectPrefab = EffectPrefab(prefabs);
 
 		gs.openingPanel = Child(flat, "OpeningPanel", true).AddComponent<OpeningPanel>();
 		gs.openingPanel.elop = EditLoadoutPanel(gs.openingPanel.gameObject);
@@ -135,11 +140,25 @@ public static class GameScene {
 		return go;
 	}
 
-	/// <summary>The ship info panel, hidden until a build button claims it; its displays draw into meshes.</summary>
+	/// <summary>An explosion: a one-second clip (blank art) whose end hides it and hands it back to its pool.</summary>
+	static EffectManager EffectPrefab(GameObject prefabs) {
+		GameObject go = Child(prefabs, "Explosion", false);
+		go.AddComponent<SpriteRenderer>();
+		go.AddComponent<Animator>().clipLength = 1f;
+		return go.AddComponent<EffectManager>();
+	}
+
+	/// <summary>
+	/// The ship info panel, hidden until a build button claims it; its displays draw into meshes. Its CITGRetriever
+	/// answers into the panel's corporation controls.
+	/// </summary>
 	static ShipInfo ShipInfoPanel(GameObject parent) {
 		GameObject go = Child(parent, "ShipInfo", true);
 		go.SetActive(false);
 		ShipInfo info = go.AddComponent<ShipInfo>();
+		CITGRetriever citg = go.AddComponent<CITGRetriever>();
+		((CITGRetriever.RetrievedEvent)typeof(CITGRetriever).GetField("onRetrieved", BindingFlags.Instance | BindingFlags.NonPublic)
+			.GetValue(citg)).AddListener(info.SetCITGControls);
 		GameObject hull = Child(go, "HullDisplay", true);
 		hull.AddComponent<MeshFilter>();
 		info.hullDisplay = hull.AddComponent<ShipInfoHullDisplay>();

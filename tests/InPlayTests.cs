@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -10,7 +9,7 @@ using P = GravityWell.ENEMYPATTERN;
 /// <summary>In play (issue 8): emitters, ships from the build list, characters, effects and ship pickups, in a running mission.</summary>
 public class InPlayTests {
 	/// <summary>An empty 128x128 mission in the game scene, loaded; from now on each frame is one tick.</summary>
-	static GameSpace Mission(bool edit = false) {
+	internal static GameSpace Mission(bool edit = false) {
 		EngineHost.Reset();
 		GameSpace.fileToLoad = null;
 		GameSpace.proceduralMap = null;
@@ -24,7 +23,7 @@ public class InPlayTests {
 	}
 
 	/// <summary>A design of this type on the build list (its Start has run), pressed once.</summary>
-	static BuildShipButton Press(GameSpace gs, string type) {
+	internal static BuildShipButton Press(GameSpace gs, string type) {
 		BuildShipButton b = gs.buildPanel.AddBuildButton();
 		b.shipType = type;
 		TestSetup.Frames(1);
@@ -169,6 +168,7 @@ public class InPlayTests {
 		Assert.True(b.hulltext.gameObject.activeSelf && b.energySlider.gameObject.activeSelf);
 		Assert.Equal("0%", b.hulltext.text);
 		Assert.Equal(Color.green, b.image.color);
+		int builtTick = gs.tickCount;
 
 		b.OnPointerDown(new PointerEventData());
 		Assert.True(cm.selected && gs.gameControls.selectedUnit == cm);
@@ -191,6 +191,15 @@ public class InPlayTests {
 		TestSetup.Frames(1);
 		GameSettings.shipInfoOnMouseOver = setting;
 		Assert.True(info.gameObject.activeSelf && info.buildShipButton == b);
+
+		// Then the hull and the modules are built, each at its cost, from the energy the ship takes in.
+		HullSection[] hull = cm.shipPlan.GetHullSections().Cast<HullSection>().Where(h => h != null).ToArray();
+		Func<Module[]> modules = () => gs.units.OfType<Module>().Where(m => m.plan == cm.shipPlan && m != cm).ToArray();
+		Func<bool> complete = () => hull.All(h => !h.isBuilding && !h.dead) && modules().Length == cm.shipPlan.modules.Count && modules().All(m => !m.isBuilding);
+		for (int i = 0; i < 3000 && !complete(); i++) TestSetup.Frames(1);
+		Assert.True(complete());
+		float spent = (gs.tickCount - builtTick) * cm.packReceiverModule.RECEIVE_RATE - cm.energyStore;
+		Assert.Equal(hull.Sum(h => h.buildCost) + modules().Sum(m => m.BUILD_COST), spent, 0.15f);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -258,107 +267,63 @@ public class InPlayTests {
 	}
 
 	[Fact]
-	public void ShipsButtonsAndEmittersSaveAndLoadWithTheMission() {
+	public void TheSelectedShipsPersonIsShownAndThePoolHandsEachOutOnce() {
 		GameSpace gs = Mission();
+		BuildShipButton b = Press(gs, "Ship0");
 		BuildShipButton hq = Press(gs, "Ship8");
-		Press(gs, "Ship0");
-		gs.buildPanel.AddBuildButton().shipType = "Ship2";
-		GravityWell w = gs.gameControls.CreateEmitter(60, 60);
-		(w.enemyPattern, w.terminationTime, w.hasField) = (P.CENTI, 1000, true);
-		TestSetup.Frames(30);
-		hq.commandModule.shipPlan.GetHullSections()[6, 5].DestroyHullSection(false, false);
-		string path = Path.Combine(Path.GetTempPath(), "inplay-" + Guid.NewGuid() + ".pf1");
-		SaveGameManager.SaveMission(path, true);
-		string before = Describe(gs);
-		float field = FieldSize();
-
-		GameScene.Register();
-		LoadingScreen.LoadGame(path, false, false, GameSpace.CATEGORY.STORY, -1);
-		TestSetup.Frames(2);
-		GameSpace loaded = GameSpace.instance;
-		Assert.NotSame(gs, loaded);
-		Assert.Equal(before, Describe(loaded));
-		Assert.Equal(field, FieldSize(), 5);
-		GravityWell w2 = loaded.emitters.Single();
-		Assert.Equal((P.CENTI, 1000), (w2.enemyPattern, w2.terminationTime));
-		// on the first tick the loaded particles find their owner by UID, and the new ones keep theirs
+		CharacterPanel panel = gs.gameControls.characterPanel;
+		Character c = b.character;
+		Sprite head = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+		Sprite body = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+		(c.female ? gs.characters.females : gs.characters.males)[c.person] = head;
+		(c.female ? gs.characters.femaleUniforms : gs.characters.maleUniforms)[(int)c.rank] = body;
 		TestSetup.Frames(1);
-		Assert.All(Particles(loaded), p => Assert.Same(w2, p.owner));
-		Assert.Empty(EngineHost.errors);
-	}
+		Assert.False(panel.gameObject.activeSelf);
+		b.OnPointerDown(new PointerEventData());
+		TestSetup.Frames(1);
+		Assert.True(panel.gameObject.activeSelf);
+		Assert.Equal((head, body), (panel.characterHead.sprite, panel.characterBody.sprite));
+		Assert.Equal(c.GetRankString() + "\n" + c.GetName(), panel.characterText.text);
+		// Shown again each frame, the same person is not redrawn.
+		panel.characterHead.sprite = null;
+		TestSetup.Frames(1);
+		Assert.Null(panel.characterHead.sprite);
+		(b.commandModule.selected, hq.commandModule.selected) = (false, true);
+		TestSetup.Frames(1);
+		Assert.False(panel.gameObject.activeSelf);
+		b.OnPointerDown(new PointerEventData());
+		TestSetup.Frames(1);
+		Assert.Same(head, panel.characterHead.sprite);
+		gs.gameControls.Cancel(true);
+		Assert.False(panel.gameObject.activeSelf);
 
-	/// <summary>The build list with each ship's state, the tick, particles and bonds.</summary>
-	static string Describe(GameSpace gs) {
-		string s = "";
-		foreach (BuildShipButton b in gs.buildPanel.buildShipButtons) {
-			s += b.shipType + " " + b.shipName + " " + b.character?.GetName();
-			CommandModule cm = b.commandModule;
-			if (cm != null) {
-				HullSection[] hs = cm.shipPlan.GetHullSections().Cast<HullSection>().Where(h => h != null).ToArray();
-				s += " ship " + (cm.buildShipButton == b) + " " + cm.cellX + "," + cm.cellY + " " + cm.isBuilding + " " + cm.builtAmt
-					+ " " + hs.Count(h => h.dead) + " " + hs.Sum(h => h.builtAmt) + " " + gs.units.OfType<Module>().Count(m => m.plan == cm.shipPlan);
-			}
-			s += "\n";
-		}
-		return s + gs.tickCount + " " + Particles(gs).Length + " " + Bonds();
-	}
-
-	[Fact]
-	public void CharacterPoolHandsEachOutOnceAndThePanelShowsThem() {
-		GameSpace gs = Mission();
-		Characters pool = gs.characters;
+		Characters pool = Mission().characters;
 		Character[] all = Enumerable.Range(0, 24).Select(i => pool.GetCharacter()).ToArray();
-		Assert.Equal(24, all.Select(c => (c.female, c.person)).Distinct().Count());
+		Assert.Equal(24, all.Select(x => (x.female, x.person)).Distinct().Count());
 		Assert.Null(pool.GetCharacter());
 		pool.ReturnCharacter(all[5]);
 		Assert.Same(all[5], pool.GetCharacter());
-
-		CharacterPanel panel = new GameObject("CharacterPanel", typeof(RectTransform)).AddComponent<CharacterPanel>();
-		panel.characterHead = new GameObject("h", typeof(Image)).GetComponent<Image>();
-		panel.characterBody = new GameObject("b", typeof(Image)).GetComponent<Image>();
-		panel.characterText = new GameObject("t", typeof(Text)).GetComponent<Text>();
-		Character c = new Character(Character.RANK.ENSIGN, true, false, 3);
-		Sprite head = pool.females[3] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-		Sprite body = pool.femaleUniforms[1] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-		panel.gameObject.SetActive(false);
-		panel.ShowCharacter(c);
-		Assert.True(panel.gameObject.activeSelf);
-		Assert.Equal((head, body), (panel.characterHead.sprite, panel.characterBody.sprite));
-		Assert.Equal("Ensign\n" + c.GetName(), panel.characterText.text);
-		panel.characterHead.sprite = null;
-		panel.ShowCharacter(c);
-		Assert.Null(panel.characterHead.sprite);
-		panel.HideCharacter();
-		Assert.False(panel.gameObject.activeSelf);
-		panel.ShowCharacter(c);
-		Assert.Same(head, panel.characterHead.sprite);
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
-	public void EffectPlaysFreezesWhilePausedAndGoesBackToItsPool() {
+	public void ADestroyedHullSectionExplodesAndTheEffectGoesBackToItsPoolAfterItsClip() {
 		GameSpace gs = Mission();
-		EffectPool pool = new GameObject("Pool").AddComponent<EffectPool>();
-		EffectManager effect = pool.GetEffect(new Vector3(1, 2, 0));
-		Animator animator = effect.GetComponent<Animator>();
-		effect.gameObject.SetActive(false);
-		effect.Play();
-		Assert.True(effect.gameObject.activeSelf && animator.currentState == "Animation");
-		gs.SPEED_MULTIPLE = 2;
-		TestSetup.Frames(1);
-		Assert.Equal(2, animator.speed);
+		CommandModule cm = Press(gs, "Ship8").commandModule;
 		gs.paused = true;
-		TestSetup.Frames(1);
-		Assert.Equal(0, animator.speed);
-		gs.step = true;
-		TestSetup.Frames(1);
-		Assert.Equal(2, animator.speed);
-		TestSetup.Frames(1);
-		Assert.Equal(0, animator.speed);
-
-		effect.Finished();
+		HullSection hs = cm.shipPlan.GetHullSections()[0, 5];
+		hs.DestroyHullSection(false, false);
+		EffectManager effect = UnityEngine.Object.FindObjectsOfType<EffectManager>().Single(e => e.transform.position == hs.position);
+		Assert.True(effect.gameObject.activeSelf && effect.GetComponent<Animator>().currentState == "Animation");
+		TestSetup.Frames(60);
 		Assert.True(effect.gameObject.activeSelf);
-		TestSetup.Frames(1);
-		Assert.True(!effect.gameObject.activeSelf && pool.GetEffect(Vector3.zero) == effect);
+		gs.paused = false;
+		gs.SPEED_MULTIPLE = 2;
+		TestSetup.Frames(14);
+		Assert.True(effect.gameObject.activeSelf);
+		TestSetup.Frames(2);
+		Assert.False(effect.gameObject.activeSelf);
+		Assert.Same(effect, gs.effectPool.GetEffect(Vector3.zero));
 		Assert.Empty(EngineHost.errors);
 	}
 

@@ -62,7 +62,9 @@ public class MenuTests {
 					fields[i].SetValue(null, set[i]);
 				}
 				GameSettings.Write();
-				GameSettings.Read();
+				for (int i = 0; i < fields.Length; i++) fields[i].SetValue(null, before[i]);
+				// The game's first screen reads them at start.
+				new GameObject("MainMenu").AddComponent<MainMenu>();
 				for (int i = 0; i < fields.Length; i++) {
 					object got = fields[i].GetValue(null);
 					if (got is float f) Assert.True(Math.Abs(f - (float)set[i]) < 1e-5, fields[i].Name);
@@ -113,12 +115,13 @@ public class MenuTests {
 		sm.gameObject.SetActive(true);
 		Assert.Equal(("42%", "50%"), (sm.masterVolumeText.text, sm.musicVolumeText.text));
 		sm.masterVolumeSlider.value = 0.3f;
-		Assert.Equal((0.3f, "30%"), (SoundManager.globalVolume, sm.masterVolumeText.text));
+		sm.musicVolumeSlider.value = 0.6f;
+		Assert.Equal((0.3f, "30%", 0.6f, "60%"), (SoundManager.globalVolume, sm.masterVolumeText.text, SoundManager.musicVolume, sm.musicVolumeText.text));
 		AudioController.musicPlaying = true;
 		mute.isOn = true;
 		Assert.False(AudioController.musicPlaying);
 		GameSettings.Read();
-		Assert.Equal((0.3f, 0.5f, true), (GameSettings.globalVolume, GameSettings.musicVolume, GameSettings.muteMusic));
+		Assert.Equal((0.3f, 0.6f, true), (GameSettings.globalVolume, GameSettings.musicVolume, GameSettings.muteMusic));
 		Assert.Empty(EngineHost.errors);
 		NoSettings();
 	}
@@ -438,6 +441,8 @@ public class MenuTests {
 		player.PlayMovie();
 		TestSetup.Frames(1);
 		Assert.True(movie.isPlaying);
+		player.PauseMovie();
+		Assert.False(movie.isPlaying);
 	}
 
 	[Fact]

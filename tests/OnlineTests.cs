@@ -136,21 +136,6 @@ public class OnlineTests : IDisposable {
 		return message;
 	}
 
-	static ShipInfo BuildShipInfo(out CITGRetriever retriever) {
-		ShipInfo info = Obj("ShipInfo", null, false).AddComponent<ShipInfo>();
-		retriever = info.gameObject.AddComponent<CITGRetriever>();
-		info.hullDisplay = new GameObject("Hull", typeof(MeshFilter), typeof(ShipInfoHullDisplay)).GetComponent<ShipInfoHullDisplay>();
-		info.moduleDisplay = new GameObject("Modules", typeof(MeshFilter), typeof(ShipInfoModuleDisplay)).GetComponent<ShipInfoModuleDisplay>();
-		Wire(info);
-		CITGRetriever.RetrievedEvent onRetrieved = (CITGRetriever.RetrievedEvent)typeof(CITGRetriever)
-			.GetField("onRetrieved", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(retriever);
-		onRetrieved.AddListener(info.SetCITGControls);
-		// Its LateUpdate places it beside the game scene's build panel, which these tests have none of.
-		info.enabled = false;
-		info.gameObject.SetActive(true);
-		return info;
-	}
-
 	// 1. CN panel
 
 	[Fact]
@@ -230,6 +215,12 @@ public class OnlineTests : IDisposable {
 	public void RefusedSubmitShowsTheReasonAndTakesBackOnlyTheKeyItAdded() {
 		CNPanel panel = AcmePanel();
 		CNRow row = OpenRow(panel);
+		// Without the game key an edit is refused.
+		File.Delete(GAME_KEY_FILE);
+		row.OnEdit();
+		panel.editorPanel.OnUpload();
+		WaitFor(() => panel.notifyPanel.messageText.text == "Invalid Game Key");
+		File.WriteAllText(GAME_KEY_FILE, "GAMEKEY-TEST-0001\n");
 		// The server loses the record: an edit is refused, and the key the player held stays.
 		server.Stop();
 		server = new GameServer();
@@ -294,21 +285,29 @@ public class OnlineTests : IDisposable {
 	// 3. CITG on the ship info panel
 
 	[Fact]
-	public void ShipInfoShowsTheDesignsCorporationFromTheCacheOrDroppingASecondAsk() {
+	public void HoveringADesignShowsItsCorporationFromTheCacheOrDroppingASecondAsk() {
 		server.RegisterCorporation(KEY, "Acme", "Bob", Logo(Color.blue));
 		server.RegisterCorporation(KEY2, "Beta", "Cy", Logo(Color.red));
 		FileManager.SaveCNKey(KEY);
 		EditLoadoutPanel elop = BuildEditor("Arrow", "Ann");
 		elop.SetCITG();
-		ShipInfo info = BuildShipInfo(out CITGRetriever retriever);
+		BuildShipData design = elop.GetBuildShipData();
+		GameSpace gs = InPlayTests.Mission();
+		BuildShipButton b = gs.buildPanel.AddBuildButton();
+		b.AssignBuildShipData(design);
+		ShipInfo info = gs.gameControls.shipInfoPanel;
+		CITGRetriever retriever = info.GetComponent<CITGRetriever>();
 		retriever.cacheResults = true;
-		info.RefreshBSD(elop.GetBuildShipData());
+		b.OnPointerEnter(null);
 		WaitFor(() => info.citgText.text == "Acme");
 		Assert.Equal(("Bob", true, Color.blue), (info.citgCeoText.text, info.citgCeoLabel.gameObject.activeSelf, ((Texture2D)info.citgImage.texture).GetPixel(0, 0)));
 		// Cached: answered at once, though the server's record has changed.
 		server.RegisterCorporation(KEY, "Renamed", "Bob", Logo(Color.blue));
+		b.OnPointerExit(null);
+		TestSetup.Frames(1);
 		info.SetCITGControls(null, null, null);
-		info.RefreshBSD(elop.GetBuildShipData());
+		b.OnPointerEnter(null);
+		TestSetup.Frames(1);
 		Assert.Equal("Acme", info.citgText.text);
 		// Without queueing, an ask made while another waits is dropped.
 		retriever.cacheResults = false;

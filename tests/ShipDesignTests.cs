@@ -205,17 +205,17 @@ public class ShipDesignTests {
 	[Fact]
 	public void CustomBrowserFiltersSortsAndPages() {
 		EngineHost.Reset();
-		string dir = ShipsDir((Design("small", 5, 5, new MP(MT.ENGINE, 0, 0)), 5), (Design("medium", 10, 10, new MP(MT.CANNON, 0, 0)), 4),
-			(Design("large", 20, 10, new MP(MT.ENGINE, 0, 0), new MP(MT.CANNON, 5, 0)), 3), (Design("huge", 20, 20), 2), (Design("Alpha", 3, 3), 1));
+		string dir = ShipsDir((Design("small", 5, 5, new MP(MT.ENGINE, 0, 0)), 1), (Design("medium", 10, 10, new MP(MT.CANNON, 0, 0)), 2),
+			(Design("large", 20, 10, new MP(MT.ENGINE, 0, 0), new MP(MT.CANNON, 5, 0)), 3), (Design("huge", 20, 20), 4), (Design("Alpha", 3, 3), 5));
 		File.WriteAllText(dir + "notes.txt", "");
 		GameSettings.sortShipEditor = 0;
 		ShipBrowserPanel p = Browser(ShipBrowserPanel.MODE.SHIPEDITOR, ShipBrowserPanel.VIEWMODE.CUSTOM, 80);
 		p.CustomClicked();
-		Assert.Equal(("Alpha,huge", "Alpha"), (Names(p), p.elop.shipName));
+		Assert.Equal(("small,medium", "small"), (Names(p), p.elop.shipName));
 		p.IncreasePage();
-		Assert.Equal("large,medium", Names(p));
+		Assert.Equal("large,huge", Names(p));
 		p.IncreasePage(); p.IncreasePage();
-		Assert.Equal(("small", "3"), (Names(p), p.pageText.text));
+		Assert.Equal(("Alpha", "3"), (Names(p), p.pageText.text));
 		p.DecreasePage();
 		Assert.Equal("2", p.pageText.text);
 		p.NameSortClicked();
@@ -229,10 +229,11 @@ public class ShipDesignTests {
 		p.filterEngine.isOn = true;
 		p.RefreshShipList();
 		Assert.Equal("large,small", Names(p));
+		p.TimeSortClicked();
+		Assert.Equal("small,large", Names(p));
 		p.filterSizeSmall.isOn = false; p.filterCannon.isOn = true;
 		p.RefreshShipList();
 		Assert.Equal("large", Names(p));
-		p.TimeSortClicked();
 	}
 
 	[Fact]

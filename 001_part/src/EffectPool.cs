@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// prefab; when its animation ends the effect hides itself and comes back through PoolEffect.
 /// </summary>
 public class EffectPool : MonoBehaviour {
-	// The effect copied when the pool is empty. With none assigned, a plain object with an Animator is made.
+	// The effect copied when the pool is empty.
 	public EffectManager effectPrefab;
 
 	private Stack<EffectManager> pooled = new Stack<EffectManager>();
@@ -18,10 +18,8 @@ public class EffectPool : MonoBehaviour {
 		EffectManager effect;
 		if (pooled.Count > 0) {
 			effect = pooled.Pop();
-		} else if (effectPrefab != null) {
-			effect = Instantiate(effectPrefab);
 		} else {
-			effect = new GameObject("Effect", typeof(Animator), typeof(EffectManager)).GetComponent<EffectManager>();
+			effect = Instantiate(effectPrefab);
 		}
 		effect.pool = this;
 		effect.transform.position = position;

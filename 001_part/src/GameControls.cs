@@ -10,6 +10,8 @@ public class GameControls : MonoBehaviour {
 	[System.NonSerialized]
 	public UnitManager selectedUnit;
 	public ShipInfo shipInfoPanel;
+	/// <summary>Shows the person of the selected ship's design.</summary>
+	public CharacterPanel characterPanel;
 	/// <summary>The in-game ship editor; its object carries an EditLoadoutPanel.</summary>
 	public GameObject editLoadoutPanel;
 	/// <summary>The in-game menu (its save/load pages are SaveLoadMenuManagers inside it).</summary>
@@ -32,6 +34,18 @@ public class GameControls : MonoBehaviour {
 		if (closePanels) {
 			editLoadoutPanel.SetActive(false);
 		}
+		characterPanel.HideCharacter();
+	}
+
+	/// <summary>While a ship is selected, its design's character is shown; otherwise the panel is hidden.</summary>
+	void Update() {
+		foreach (CommandModule cm in GameSpace.instance.commandModules) {
+			if (cm.selected && cm.buildShipButton != null && cm.buildShipButton.character != null) {
+				characterPanel.ShowCharacter(cm.buildShipButton.character);
+				return;
+			}
+		}
+		characterPanel.HideCharacter();
 	}
 
 	/// <summary>

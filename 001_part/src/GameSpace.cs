@@ -46,6 +46,8 @@ public class GameSpace : MonoBehaviour {
 	public RectTransform inGameCanvas;
 	public UnityEngine.UI.Text inGameTextPrefab;
 	public GameObject giantExplosionPrefab;
+	/// <summary>The explosions played where a ship's hull section or module is destroyed in play.</summary>
+	public EffectPool effectPool;
 
 	// Defaults the units read.
 	public float DEFAULT_MAX_DELTA = 0.75f;

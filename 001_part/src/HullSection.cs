@@ -115,9 +115,12 @@ public class HullSection {
 
 	/// <summary>
 	/// Destroys the module standing on it. Permanent removes the section from the plan; otherwise it
-	/// stays as a dead section waiting to be rebuilt from scratch.
+	/// stays as a dead section waiting to be rebuilt from scratch. In play a live section explodes.
 	/// </summary>
 	public void DestroyHullSection(bool permanent, bool editMode) {
+		if (!editMode && !dead) {
+			GameSpace.instance.effectPool.GetEffect(position).Play();
+		}
 		if (occupyingModule != null) {
 			occupyingModule.DestroyUnit(editMode);
 			occupyingModule = null;

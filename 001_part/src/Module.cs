@@ -87,6 +87,9 @@ public class Module : UnitManager {
 		if (plan != null) {
 			SetFootprint(null, this);
 		}
+		if (!editMode) {
+			GameSpace.instance.effectPool.GetEffect(transform.position).Play();
+		}
 		base.DestroyUnit(editMode);
 	}
 }

@@ -234,7 +234,7 @@ public class GameServer {
 	}
 
 	// submitCN.php: cndata = hex of RC4("gamekey\ncnkey\nlogoB64\ncorporation\nceo\n(1|0)\n" + MD5hex of that).
-	// Updates a registered key's record → "0 Submitted"; otherwise "1 " + why.
+	// Updates a registered key's record, given a game key of 7–256 characters → "0 Submitted"; otherwise "1 " + why.
 
 	string SubmitCN(NameValueCollection form) {
 		byte[] cipher;
@@ -250,6 +250,8 @@ public class GameServer {
 			return "1 Invalid data.";
 		if (Md5Hex(Encoding.UTF8.GetBytes(text.Substring(0, cut + 1))) != text.Substring(cut + 1).Trim().ToLowerInvariant())
 			return "1 Data check failed.";
+		if (fields[0].Length < 7 || fields[0].Length > 256)
+			return "1 Invalid Game Key";
 		Corporation c = FindCorporation(fields[1]);
 		if (c == null) {
 			if (fields[5] == "1")

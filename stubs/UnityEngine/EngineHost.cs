@@ -26,7 +26,7 @@ namespace UnityEngine {
 			public double due;
 		}
 
-		/// <summary>Runs one frame: Start for new scripts, Update, due Invokes and coroutines, LateUpdate,
+		/// <summary>Runs one frame: Start for new scripts, Update, animators, due Invokes and coroutines, LateUpdate,
 		/// WaitForEndOfFrame resumes, then the queued Destroys.</summary>
 		public static void Frame(float deltaTime = 1f / 30f) {
 			Time.frameCount++;
@@ -44,6 +44,9 @@ namespace UnityEngine {
 				}
 			foreach (MonoBehaviour mb in scripts)
 				if (mb.started && Live(mb)) Lifecycle.Send(mb, "Update");
+			foreach (GameObject go in objects.ToArray())
+				foreach (Component c in go.components.ToArray())
+					if (c is Animator a && !a.destroyed) a.Advance(deltaTime);
 
 			foreach (PendingInvoke inv in invokes.ToArray())
 				if (inv.due <= now + 1e-5 && invokes.Remove(inv) && !inv.target.destroyed) {

@@ -78,10 +78,30 @@ namespace UnityEngine {
 		}
 	}
 
-	/// <summary>Keeps the speed and the last state asked for.</summary>
+	/// <summary>
+	/// Plays a state as one clip of clipLength seconds, advanced each frame by deltaTime * speed; at its end the
+	/// clip's end event "Finished" goes to the object's scripts, as an animation event does.
+	/// </summary>
 	public sealed class Animator : Behaviour {
 		[field: SerializeField] public float speed { get; set; } = 1;
+		public float clipLength = 1;
 		public string currentState { get; private set; }
-		public void Play(string stateName) { currentState = stateName; }
+		float time;
+		bool playing;
+
+		public void Play(string stateName) {
+			currentState = stateName;
+			time = 0;
+			playing = true;
+		}
+
+		internal void Advance(float deltaTime) {
+			if (!playing || !isActiveAndEnabled) return;
+			time += deltaTime * speed;
+			if (time < clipLength) return;
+			playing = false;
+			foreach (Component c in go.components.ToArray())
+				if (c is MonoBehaviour mb && Lifecycle.FindMethod(mb.GetType(), "Finished") != null) Lifecycle.Send(mb, "Finished");
+		}
 	}
 }
