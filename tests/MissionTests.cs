@@ -175,7 +175,10 @@ public class MissionTests {
 		Assert.True(loaded.nextUID > loaded.units.Max(u => u.UID));
 		Assert.True(loaded.commandModules.Any(cm => cm.isBuilding) && loaded.commandModules.Any(cm => !cm.isBuilding && cm.hullToBuildCount > 0));
 
-		TestSetup.Frames(30);
+		// On the first tick the loaded particles find their emitter by UID.
+		TestSetup.Frames(1);
+		Assert.All(loaded.particles.particles.Where(p => p != null), p => Assert.Contains(p.owner, loaded.emitters));
+		TestSetup.Frames(29);
 		Assert.Equal(tick + 30, loaded.tickCount);
 		Assert.Empty(EngineHost.errors);
 	}
@@ -329,5 +332,18 @@ public class MissionTests {
 		Assert.True(rows[1].selected && !rows[0].selected);
 		panel.LoadGameClicked();
 		Assert.Equal(10, AwaitLoad(null).tickCount);
+	}
+
+	[Fact]
+	public void EveryStoryMissionOfTheChainLoadsAndPlays() {
+		for (int n = 1; n <= GameSpace.STORY_MISSION_COUNT; n++) {
+			GameSpace gs = Play(n + "Story");
+			Assert.Equal(n + "Story", gs.missionName);
+			Assert.Contains(gs.buildPanel.buildShipButtons, b => b.shipType == "Ship8");
+			Assert.Contains(gs.units, u => u.isGoal && u.enemy);
+			TestSetup.Frames(30);
+			Assert.False(gs.missionStats.complete);
+			Assert.Empty(EngineHost.errors);
+		}
 	}
 }
