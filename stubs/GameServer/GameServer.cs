@@ -250,7 +250,7 @@ public class GameServer {
 			return "1 Invalid data.";
 		if (Md5Hex(Encoding.UTF8.GetBytes(text.Substring(0, cut + 1))) != text.Substring(cut + 1).Trim().ToLowerInvariant())
 			return "1 Data check failed.";
-		if (fields[0].Length < 7 || fields[0].Length > 256)
+		if (!IsGameKey(fields[0]))
 			return "1 Invalid Game Key";
 		Corporation c = FindCorporation(fields[1]);
 		if (c == null) {
@@ -283,7 +283,7 @@ public class GameServer {
 		byte[] data = body.AsSpan(8 + headerLength + pngLength).ToArray();
 
 		string gameKey = lines[0];
-		if (gameKey.Length < 7 || gameKey.Length > 256)
+		if (!IsGameKey(gameKey))
 			return "1 Invalid Game Key";
 		if (Md5Hex(data) != lines[1].Trim().ToLowerInvariant())
 			return "1 Ship data check failed.";
@@ -370,6 +370,9 @@ public class GameServer {
 	}
 
 	// Helpers
+
+	/// <summary>The game key rule of the ship upload and the CN edit: 7–256 characters.</summary>
+	static bool IsGameKey(string key) => key.Length >= 7 && key.Length <= 256;
 
 	static string NormalKey(string key) {
 		return key.Trim().ToUpperInvariant();

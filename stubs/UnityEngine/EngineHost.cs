@@ -33,9 +33,11 @@ namespace UnityEngine {
 			now += deltaTime;
 			Time.deltaTime = deltaTime;
 			List<MonoBehaviour> scripts = new List<MonoBehaviour>();
+			List<Animator> animators = new List<Animator>();
 			foreach (GameObject go in objects.ToArray())
 				foreach (Component c in go.components.ToArray())
 					if (c is MonoBehaviour mb) scripts.Add(mb);
+					else if (c is Animator a) animators.Add(a);
 
 			foreach (MonoBehaviour mb in scripts)
 				if (!mb.started && Live(mb)) {
@@ -44,9 +46,8 @@ namespace UnityEngine {
 				}
 			foreach (MonoBehaviour mb in scripts)
 				if (mb.started && Live(mb)) Lifecycle.Send(mb, "Update");
-			foreach (GameObject go in objects.ToArray())
-				foreach (Component c in go.components.ToArray())
-					if (c is Animator a && !a.destroyed) a.Advance(deltaTime);
+			foreach (Animator a in animators)
+				if (!a.destroyed) a.Advance(deltaTime);
 
 			foreach (PendingInvoke inv in invokes.ToArray())
 				if (inv.due <= now + 1e-5 && invokes.Remove(inv) && !inv.target.destroyed) {

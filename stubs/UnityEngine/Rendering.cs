@@ -101,7 +101,7 @@ namespace UnityEngine {
 			if (time < clipLength) return;
 			playing = false;
 			foreach (Component c in go.components.ToArray())
-				if (c is MonoBehaviour mb && Lifecycle.FindMethod(mb.GetType(), "Finished") != null) Lifecycle.Send(mb, "Finished");
+				if (c is MonoBehaviour mb) Lifecycle.Send(mb, "Finished");
 		}
 	}
 }
