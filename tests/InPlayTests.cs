@@ -43,7 +43,7 @@ public class InPlayTests {
 		GravityWell w = gs.gameControls.CreateEmitter(cm.cellX + 3, cm.cellY);
 		w.enemyPattern = P.BOX;
 		(w.initialDelay, w.productionInterval, w.shipTargetProbability) = (5, 10, 100);
-		(w.stunnerWaveCount, w.stunnerWaveInitialDelay, w.hasField) = (1, 8, true);
+		(w.stunnerWaveCount, w.stunnerWaveInitialDelay, w.stunnerWaveDelay, w.hasField) = (1, 8, 0, true);
 		TestSetup.Frames(5);
 		Assert.Equal(0, Live(gs));
 		TestSetup.Frames(1);
@@ -126,6 +126,15 @@ public class InPlayTests {
 		Assert.Equal((6, 3), (Live(gs), Bonds()));
 		TestSetup.Frames(1);
 		Assert.Equal(4, Bonds());
+
+		// A bar of n rungs is centred on its own n: the first rung stands n/2 bond lengths right of the well.
+		gs = Mission();
+		w = gs.gameControls.CreateEmitter(60, 60);
+		(w.enemyPattern, w.minChainLength, w.maxChainLength) = (P.BAR, 2, 9);
+		UnityEngine.Random.InitState(1);
+		TestSetup.Frames(1);
+		Particle[] bar = Particles(gs);
+		Assert.Equal(w.transform.position.x + w.BOND_DISTANCE * bar.Length / 4f, bar.Max(p => p.position.x), 0.5f);
 	}
 
 	[Fact]
@@ -138,10 +147,10 @@ public class InPlayTests {
 		Assert.Equal(Vector3.zero, f[48 + 40 * 128]);
 		Vector3[] one = (Vector3[])f.Clone();
 
-		(w.enemyPattern, w.productionInterval, w.stunnerWaveCount, w.latheFlips) = (P.WHEEL, 7, 3, true);
+		(w.enemyPattern, w.productionInterval, w.stunnerWaveCount, w.latheFlips, w.particleHealth, w.recallRange) = (P.WHEEL, 7, 3, true, 2.5f, 9);
 		GravityWell c = (GravityWell)w.CreateClonedUnit(44, 40);
 		w.CloneUnitSettings(c);
-		Assert.Equal((44, 40, P.WHEEL, 7, 3), (c.gameSpaceX, c.gameSpaceY, c.enemyPattern, c.productionInterval, c.stunnerWaveCount));
+		Assert.Equal((44, 40, P.WHEEL, 7, 3, 2.5f, 9), (c.gameSpaceX, c.gameSpaceY, c.enemyPattern, c.productionInterval, c.stunnerWaveCount, c.particleHealth, c.recallRange));
 		Assert.True(c.hasField && c.latheFlips && c.enemy);
 		Assert.NotEqual(one, f);
 		c.DestroyUnit(true);
@@ -200,6 +209,14 @@ public class InPlayTests {
 		Assert.True(complete());
 		float spent = (gs.tickCount - builtTick) * cm.packReceiverModule.RECEIVE_RATE - cm.energyStore;
 		Assert.Equal(hull.Sum(h => h.buildCost) + modules().Sum(m => m.BUILD_COST), spent, 0.15f);
+
+		// A design's own textures go with it to the ship it builds.
+		BuildShipButton custom = gs.buildPanel.AddBuildButton();
+		(custom.shipType, custom.customTexture, custom.customBumpMapTexture) = ("Ship2", new byte[] { 1 }, new byte[] { 2 });
+		TestSetup.Frames(1);
+		custom.OnPointerDown(new PointerEventData());
+		ShipPlan plan = custom.commandModule.shipPlan;
+		Assert.Equal((custom.customTexture, custom.customBumpMapTexture), (plan.customTexture, plan.customBumpMapTexture));
 		Assert.Empty(EngineHost.errors);
 	}
 

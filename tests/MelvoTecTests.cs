@@ -36,7 +36,8 @@ public class MelvoTecTests {
 		Assert.Equal("hello ships\nsecond line\n", Encoding.UTF8.GetString(Unpack(packed)));
 
 		byte[] raw = { 10, 0, 4, 114, 111, 111, 116, 0, 255 };
-		File.WriteAllText(text, Convert.ToBase64String(raw) + "\nignored\n");
+		string b64 = Convert.ToBase64String(raw);
+		File.WriteAllText(text, b64[..8] + "\n" + b64[8..] + "\n");
 		Run(text, packed, "-b64");
 		Assert.Equal(raw, Unpack(packed));
 

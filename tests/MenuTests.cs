@@ -145,6 +145,14 @@ public class MenuTests {
 			Assert.Equal((folder + "/Ships/", folder + "/Saves/STORY/1Story/"), (FileManager.GetShipsDir(), FileManager.GetSavesDir("1Story", GameSpace.CATEGORY.STORY)));
 			GameSettings.Read();
 			Assert.True(GameSettings.muteMusic && GameSettings.synchronousLoad);
+			// Unticked with the path cleared, the default folder is used again.
+			mm.dataStorageLocation.text = "";
+			mm.useStorageLocationToggle.isOn = false;
+			mm.OnApply();
+			Assert.Equal(Data + "Ships/", FileManager.GetShipsDir());
+			mm.dataStorageLocation.text = folder;
+			mm.useStorageLocationToggle.isOn = true;
+			mm.OnApply();
 
 			// The folder is gone when the menu opens again: the error shows and the default folder is used.
 			Directory.Delete(folder, true);

@@ -26,11 +26,12 @@ public class MissionMakerTests {
 		Assert.Equal(s.mapHeight, tex.height);
 		Assert.Equal(s.emitters, map.emitters.Count(e => e.enemy));
 
-		// Each cell away from the unit icons shows its land level, plasma or structure band.
+		// Each cell away from the unit icons shows its land level (lighter a quarter of the way to white each level up),
+		// plasma or structure band.
 		HashSet<int> underIcons = new HashSet<int>();
 		foreach ((int x, int y) c in UnitCells(map))
-			for (int y = c.y - 5; y < c.y + 5; y++)
-				for (int x = c.x - 5; x < c.x + 5; x++)
+			for (int y = c.y - 5; y <= c.y + 5; y++)
+				for (int x = c.x - 5; x <= c.x + 5; x++)
 					underIcons.Add(x + y * s.mapWidth);
 		int[] seen = new int[4];
 		for (int i = 0; i < map.landData.Length; i++) {
@@ -38,7 +39,7 @@ public class MissionMakerTests {
 			Color want;
 			int kind;
 			if (map.landData[i] > 0 && map.landData[i] < 5) {
-				want = mm.landTextureStrip.GetPixel(3 + 261 * (map.landData[i] - 1), 3);
+				want = Color.Lerp(mm.landTextureStrip.GetPixel(3 + 261 * (map.landData[i] - 1), 3), Color.white, (map.landData[i] - 1) / 4f);
 				kind = 0;
 			} else if (map.landData[i] > 0) {
 				continue;
@@ -58,9 +59,10 @@ public class MissionMakerTests {
 			seen[kind]++;
 		}
 		Assert.All(seen, n => Assert.True(n > 0));
-		// The last emitter drawn shows its icon centred on its cell.
+		// The last emitter drawn shows its 11-pixel icon centred on its cell.
 		ProceduralMap.MapEmitter last = map.emitters.Last();
-		AssertColor(mm.previewEmitterIcon.GetPixel(5, 5), tex.GetPixel(last.cellX, last.cellY));
+		foreach (int d in new[] { -5, 0, 5 })
+			AssertColor(mm.previewEmitterIcon.GetPixel(5 + d, 5 + d), tex.GetPixel(last.cellX + d, last.cellY + d));
 
 		// Changing a setting rebuilds the map and its preview on the next frame.
 		s.emitters = 7;

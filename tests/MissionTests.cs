@@ -256,6 +256,14 @@ public class MissionTests {
 		Assert.Equal(0, well2.particleCreationCount);
 		Assert.Equal(well.productionInterval, well2.productionInterval);
 		Assert.Equal(4, played.buildPanel.buildShipButtons.Count);
+
+		// Loaded from the menu in edit mode and confirmed, the save opens in the editor.
+		page = OpenMenu(played);
+		NameField(page).text = "save-1";
+		page.LoadGameEntryClicked(true);
+		page.ConfirmLoadClicked();
+		AwaitLoad(played);
+		Assert.True(GameSpace.editMode);
 	}
 
 	[Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -337,6 +339,7 @@ public class OnlineTests : IDisposable {
 		Assert.True(thumbnail.LoadImage(ship.thumbnail));
 		Assert.Equal((9 * 32 + 8, 5 * 32 + 8), (thumbnail.width, thumbnail.height));
 		Assert.Equal("ann@mail.example", GameSettings.mapEmail);
+		Assert.False(ServicePointManager.ServerCertificateValidationCallback(null, null, null, SslPolicyErrors.RemoteCertificateChainErrors));
 	}
 
 	[Fact]
@@ -423,6 +426,10 @@ public class OnlineTests : IDisposable {
 		browser.onlineIDFilter.text = "3";
 		browser.RefreshShipList();
 		WaitFor(() => Rows(browser).SequenceEqual(new[] { "#3 [Ann] Beetle" }));
+		// A resized panel shows the online ships it holds, not the custom list.
+		browser.GetComponent<RectTransform>().sizeDelta = new Vector2(320, 100);
+		TestSetup.Frames(1);
+		Assert.Equal(new[] { "#3 [Ann] Beetle" }, Rows(browser));
 		browser.onlineIDFilter.text = browser.onlineTextFilter.text = "";
 		browser.filterMissile.isOn = true;
 		browser.RefreshShipList();

@@ -68,12 +68,14 @@ public class ShipDesignTests {
 		BuildShipData d = Design("Ünï ship", 2, 3, new MP(MT.CANNON, 1, 2), new MP(MT.DISCHARGE, 4, 0));
 		d.hullPlan = new int[,] { { 1, 2, 0 }, { 11, 19, 5 } };
 		d.shipType = "Ship3"; d.shipAuthor = "Ann"; d.shipDesc = "two\nlines"; d.citgKeyHash = "abc"; d.commandModuleLoc = new IntPair(7, 5);
+		(d.customTexture, d.customBumpMapTexture) = (new byte[] { 1, 2 }, new byte[] { 3 });
 		d.SaveShip(file);
 		BuildShipData e = new BuildShipData();
 		Assert.True(e.LoadShip(file));
 		Assert.Equal(("Ship3", "Ünï ship", "Ann", "two\nlines", "abc", 7, 5, 2), (e.shipType, e.shipName, e.shipAuthor, e.shipDesc, e.citgKeyHash, e.commandModuleLoc.x, e.commandModuleLoc.y, e.hullPlan.GetLength(0)));
 		Assert.Equal(d.hullPlan, e.hullPlan);
 		Assert.Equal(d.modulePlans, e.modulePlans);
+		Assert.Equal(new[] { d.customTexture, d.customBumpMapTexture }, new[] { e.customTexture, e.customBumpMapTexture });
 	}
 
 	[Fact]

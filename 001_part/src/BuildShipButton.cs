@@ -348,6 +348,8 @@ public class BuildShipButton : BuildShipContainer, IPointerClickHandler, IPointe
 		data.shipAuthor = shipAuthor;
 		data.shipDesc = shipDesc;
 		data.citgKeyHash = citgKeyHash;
+		data.customTexture = customTexture;
+		data.customBumpMapTexture = customBumpMapTexture;
 		return data;
 	}
 	

@@ -354,6 +354,12 @@ public class BuildShipData{
         data.Add ("cmx", new NBT.Tags.TagInt (this.commandModuleLoc.x));
         data.Add ("cmy", new NBT.Tags.TagInt (this.commandModuleLoc.y));
         data.Add ("sn", new NBT.Tags.TagString (this.shipName));
+        if (this.customTexture != null) {
+            data.Add ("ct", new NBT.Tags.TagByteArray (this.customTexture));
+        }
+        if (this.customBumpMapTexture != null) {
+            data.Add ("cbmt", new NBT.Tags.TagByteArray (this.customBumpMapTexture));
+        }
         return data;
     }
 }

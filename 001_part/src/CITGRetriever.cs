@@ -30,7 +30,7 @@ public class CITGRetriever : MonoBehaviour {
     }
 
     void ProcessQueue(){
-        if (queryPending)
+        if (queryPending || newData != null)
             return;
         if (queryQueue.Count > 0) {
             string keyhash = queryQueue.Dequeue ();
@@ -64,7 +64,6 @@ public class CITGRetriever : MonoBehaviour {
 
     void QueryCNCallback(System.Object sender, UploadValuesCompletedEventArgs e)
     {
-        queryPending = false;
         if (e.Error != null)
         {
             Debug.Log("WWW Error: " + e.Error.Message);
@@ -74,6 +73,7 @@ public class CITGRetriever : MonoBehaviour {
         {
             newData = Encoding.ASCII.GetString(e.Result);
         }
+        queryPending = false;
     }
 
     void ParseData(){

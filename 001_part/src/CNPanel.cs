@@ -142,7 +142,7 @@ public class CNPanel : MonoBehaviour {
         else
         {
             string result = System.Text.Encoding.ASCII.GetString(e.Result);
-            result.Trim();
+            result = result.Trim();
             if (result.StartsWith("0")){
                 pendingNotifyMessage = "Submitted!";
                 pendingRefreshKeyTable = true;

@@ -27,6 +27,7 @@ public class CNViewerPanel : MonoBehaviour {
 		}
 	}
 	private int randSeed;
+	private bool queryAgain;
 	private int totalRecords;
 	private string newData;
 	private bool _queryPending;
@@ -142,13 +143,19 @@ public class CNViewerPanel : MonoBehaviour {
 				(rows[row].image.texture as Texture2D).Apply();				
 			}
 			newData=null;
+			if(queryAgain){
+				queryAgain=false;
+				currentPage=_currentPage;
+			}
 		}
 	}
 
 	private void QueryCN(int count, int offset){
-		// A page change made while a query is pending is dropped, but currentPage and its label
-		// have already changed.
-		if(queryPending) return;
+		// A page change made while a query is pending is sent once that query's reply is shown.
+		if(queryPending){
+			queryAgain=true;
+			return;
+		}
 		queryPending=true;
 		WebClient client = new WebClient();
 		client.UploadValuesCompleted += new UploadValuesCompletedEventHandler(QueryCNCallback);

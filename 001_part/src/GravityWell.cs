@@ -501,11 +501,6 @@ public class GravityWell : UnitManager
                                     currentChainLength++;
                                 } else {
                                     currentChainLength = 0;
-                                    // chainLengthCap is re-rolled while the loop is still reading
-                                    // it as its bound. The first rung always lands here, so the
-                                    // bar's final length can differ from the cap that set the
-                                    // starting x.
-                                    chainLengthCap = UnityEngine.Random.Range(minChainLength, maxChainLength);
                                 }
                                 lastParticleCreated = c;
                                 lastParticleCreated2 = c2;
@@ -629,8 +624,10 @@ public class GravityWell : UnitManager
             if (updateCount < stunnerWaveInitialDelay) {
                 t = stunnerWaveInitialDelay - updateCount;
             } else {
-                // This divides by stunnerWaveDelay before the clamp below runs, so a delay of 0
-                // throws here.
+                // Waves are never closer than 30 ticks apart.
+                if (stunnerWaveDelay <= 30) {
+                    stunnerWaveDelay = 30;
+                }
                 t = stunnerWaveDelay - ((updateCount - stunnerWaveInitialDelay) % stunnerWaveDelay);
             }
 
@@ -639,10 +636,6 @@ public class GravityWell : UnitManager
                 + GameSpace.GetTimeStringSeconds(t / 30.0f, false) 
                 + " sec]");
             if (updateCount >= stunnerWaveInitialDelay) {
-                // Waves are never closer than 30 ticks apart.
-                if (stunnerWaveDelay <= 30) {
-                    stunnerWaveDelay = 30;
-                }
                 int offset = (updateCount - stunnerWaveInitialDelay) % stunnerWaveDelay;
                 // The flag stays set until at least one stunner finds a target, so a wave with no
                 // targets keeps retrying every tick instead of waiting a full period.
@@ -873,6 +866,8 @@ public class GravityWell : UnitManager
         copy.stunnerWaveInitialDelay = this.stunnerWaveInitialDelay;
         copy.stunnerWaveDelay = this.stunnerWaveDelay;
         copy.latheFlips = this.latheFlips;
+        copy.particleHealth = this.particleHealth;
+        copy.recallRange = this.recallRange;
     }
 
     public override string GetDataName() {
@@ -959,8 +954,7 @@ public class GravityWell : UnitManager
 
     /// <summary>
     /// These keys must match the ones ReadData expects. pah and fswr are written only when set,
-    /// because the reader treats them as optional. lastParticleCreated and lastParticleCreated2 are
-    /// never written, so the lpc and lpc2 keys ReadDataLate looks for do not appear here.
+    /// because the reader treats them as optional, as are lpc and lpc2, the chain anchors' UIDs.
     /// </summary>
     public override TagCompound WriteData() {
         TagCompound tag = base.WriteData();
@@ -997,6 +991,10 @@ public class GravityWell : UnitManager
             tag.Add("pah", new TagFloat(particleHealth));
         if (fireStunnerWhenReady)
             tag.Add("fswr", new TagByte(fireStunnerWhenReady ? (byte)1 : (byte)0));
+        if (lastParticleCreated != null)
+            tag.Add("lpc", new TagInt(lastParticleCreated.UID));
+        if (lastParticleCreated2 != null)
+            tag.Add("lpc2", new TagInt(lastParticleCreated2.UID));
         if (emitterController != null)
             tag.Add("EmC", emitterController.WriteData());
         return tag;

@@ -49,11 +49,11 @@ public class MiscMenuManager : MonoBehaviour {
 		}
 
 		string dataStorageLocationText = dataStorageLocation.text.Trim();
-		// A folder that does not exist only disables the custom location when the toggle is on.
-		// The stored path is left as it was.
+		// A folder that does not exist disables the custom location, with the error shown when the
+		// toggle is on. The stored path is left as it was.
 		if (!Directory.Exists(dataStorageLocationText)) {
+			PlayerPrefs.SetInt("USEDATASTORAGELOCATION", 0);
 			if (useStorageLocationToggle.isOn) {
-				PlayerPrefs.SetInt("USEDATASTORAGELOCATION", 0);
 				errorText.SetActive(true);
 			}
 		} else {

@@ -9,7 +9,7 @@ public class MissionMakerManager : MonoBehaviour {
 	// Land colours, read by ProceduralMap at (3 + 261 * (level - 1), 3) for land levels 1..5.
 	public Texture2D landTextureStrip;
 
-	// Preview icons, merged into the preview with a stride of 10 pixels.
+	// Preview icons, 11 pixels square, merged into the preview.
 	public Texture2D previewEnergySourceIcon;
 	public Texture2D previewEnemyEnergyMineIcon;
 	public Texture2D previewAmpGemIcon;
@@ -33,7 +33,7 @@ public class MissionMakerManager : MonoBehaviour {
 	// The settings the map was last built from; null until the first build.
 	private byte[] builtSettings;
 
-	private const int ICON_SIZE = 10;
+	private const int ICON_SIZE = 11;
 
 	void Awake() {
 		CreatePlaceholderArt();
@@ -87,7 +87,7 @@ public class MissionMakerManager : MonoBehaviour {
 
 	/// <summary>
 	/// Placeholder art for any texture left unassigned: a land strip with one plain colour per land level, and plain
-	/// 10x10 icons of one colour each.
+	/// 11x11 icons of one colour each.
 	/// </summary>
 	private void CreatePlaceholderArt() {
 		if (landTextureStrip == null) {
@@ -124,7 +124,7 @@ public class MissionMakerManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The assigned icon, or else a new readable 10x10 icon of one plain colour.
+	/// The assigned icon, or else a new readable 11x11 icon of one plain colour.
 	/// </summary>
 	private static Texture2D IconOr(Texture2D assigned, Color c) {
 		if (assigned != null) {

@@ -321,8 +321,8 @@ public class ProceduralMap
 				bool neighbourUp = y == settings.mapHeight - 1 || landData[x + (y + 1) * settings.mapWidth] > 0;
 				bool neighbourDown = y == 0 || landData[x + (y - 1) * settings.mapWidth] > 0;
 
-				if (!neighbourLeft && !neighbourRight && !neighbourUp && !neighbourDown) {
-					landData [x + y * settings.mapWidth] = 0;
+				if (landData [x + y * settings.mapWidth] == 0 && neighbourLeft && neighbourRight && neighbourUp && neighbourDown) {
+					landData [x + y * settings.mapWidth] = 1;
 				}
 			}
 		}
@@ -1043,7 +1043,7 @@ public class ProceduralMap
 
 					// get land color pixel from land texture strip
 					c = manager.landTextureStrip.GetPixel (landX, landY);
-					ColorTransformPixel (ref c, (1 + (landLevel - 1) / 4));
+					ColorTransformPixel (ref c, (1 + (landLevel - 1) / 4.0f));
 				}
 
 				tex.SetPixel (x, y, c);
@@ -1063,7 +1063,7 @@ public class ProceduralMap
 		Color[] shipPixels = manager.previewShipSpawnerIcon.GetPixels ();
 			
 		// Energy sources (of each type)			
-		int pixelWidth = 10; // icon is actually 11 pixels, so subtract one pixel of the width
+		int pixelWidth = 11; // icons are 11 pixels wide
 		int halfPixel = pixelWidth / 2;
 		// All icons are merged into this one array and written back in a single SetPixels call.
 		// Later loops draw over earlier ones, so emitters end up on top of spawners, and spawners

@@ -23,6 +23,7 @@ public class SaveLoadMenuManager : MonoBehaviour {
 	private string mapGUID;
 	private GameSpace.CATEGORY category;
 	private int heapID;
+	private bool confirmLoadEdit;
 
 	/// <summary>
 	/// The delay lets Init set mapGUID first. RefreshSaveLoadList does nothing while mapGUID is
@@ -136,7 +137,7 @@ public class SaveLoadMenuManager : MonoBehaviour {
 
 	/// <summary>
 	/// Without forceSave this only opens the confirm panel. ConfirmLoadClicked calls back with
-	/// forceSave true to load. A missing file is silently ignored.
+	/// forceSave true and the same forceEdit to load. A missing file is silently ignored.
 	/// </summary>
 	public void LoadGameEntryClicked(bool forceEdit,bool forceSave) {
 		string saveFile = saveGameInputField.GetComponent<InputField>().text;
@@ -147,6 +148,7 @@ public class SaveLoadMenuManager : MonoBehaviour {
 		string filePath = FileManager.GetSavesDir(GetSaveUID(),category) + saveFile + ".pf1";
 
 		if (!forceSave) {
+			confirmLoadEdit = forceEdit;
 			confirmLoadPanel.SetActive(true);
 		} else if (File.Exists(filePath)) {
 			LoadingScreen.LoadGame(filePath,false,forceEdit,category,GameSpace.heapID);
@@ -189,7 +191,7 @@ public class SaveLoadMenuManager : MonoBehaviour {
 	}
 	
 	public void ConfirmLoadClicked() {
-		LoadGameEntryClicked(false,true);
+		LoadGameEntryClicked(confirmLoadEdit,true);
 		confirmLoadPanel.SetActive(false);
 	}
 	

@@ -130,8 +130,10 @@ public class ShipBrowserPanel : MonoBehaviour {
         SHIPS_PER_PAGE = numEntriesVisible;
 
         currentPage = 0;
-        if (viewMode == VIEWMODE.CUSTOM || viewMode == VIEWMODE.ONLINE) {
+        if (viewMode == VIEWMODE.CUSTOM) {
             ShowShipPage();
+        } else if (viewMode == VIEWMODE.ONLINE) {
+            ShowOnlineShipPage();
         }
     }
 

@@ -300,6 +300,10 @@ public class ShipInfo : MonoBehaviour {
 			citgCeoText.text = string.Empty;
 		}
 
+		// The previous image is this method's own texture; it is freed before it is replaced.
+		if( citgImage.texture != null ) {
+			Destroy( citgImage.texture );
+		}
 		if( citgImageS != null ) {
 			Texture2D texture = new Texture2D(2,2);
 			texture.LoadImage( System.Convert.FromBase64String( citgImageS ) );

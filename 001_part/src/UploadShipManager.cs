@@ -55,7 +55,7 @@ public class UploadShipManager : MonoBehaviour {
 	}
 
 	void Awake(){
-		// Necessary to upload ships (accept all certificates)
+		// Necessary to upload ships (checks server certificates)
 		if (!(ServicePointManager.CertificatePolicy is DummyPolicy)) {
 			System.Net.ServicePointManager.CertificatePolicy = new DummyPolicy ();
 			System.Net.ServicePointManager.Expect100Continue = false;

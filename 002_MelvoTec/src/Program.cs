@@ -42,9 +42,9 @@ namespace MelvoTec
 
                 if (base64Input)
                 {
-                    // Only the first line is decoded; an empty file throws here.
-                    string line = File.ReadAllLines(fileFrom)[0];
-                    data = Convert.FromBase64String(line);
+                    // The whole text is decoded; line breaks between wrapped lines are skipped.
+                    string text = File.ReadAllText(fileFrom);
+                    data = Convert.FromBase64String(text);
                 }
                 else
                 {
