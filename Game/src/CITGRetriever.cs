@@ -51,8 +51,8 @@ public class CITGRetriever : MonoBehaviour {
             return;
         if (cacheResults && cachedResults.ContainsKey (keyhash)) {
             if (onRetrieved != null) {
-                Tuple<string,string,string> t = cachedResults [keyhash];
-                onRetrieved.Invoke (t.Item1, t.Item2, t.Item3);
+                Tuple<string,string,string> cached = cachedResults [keyhash];
+                onRetrieved.Invoke (cached.Item1, cached.Item2, cached.Item3);
             }
             return;
         }

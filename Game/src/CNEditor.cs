@@ -68,8 +68,8 @@ public class CNEditor : MonoBehaviour {
     }
     
     void Awake(){
-        TextAsset ta = Resources.Load("uploadLicense") as TextAsset;
-        terms.text = ta.text;
+        TextAsset termsAsset = Resources.Load("uploadLicense") as TextAsset;
+        terms.text = termsAsset.text;
     }
 
     public void OnDisable(){
@@ -96,23 +96,23 @@ public class CNEditor : MonoBehaviour {
         if (Input.GetMouseButton (0)){
             int x = (int)(pos.x / 8f);
             int y = (int)(pos.y / 8f);
-            if (x >= 0 && y >= 0 && x < 32 && y < 32) {
+            if (x >= 0 && y >= 0 && x < IMAGE_SIZE && y < IMAGE_SIZE) {
                 if (pickMode) {
                     pickMode = false;
                     if (currentColorMode == CURRENT_COLOR_MODE.PAINT) {
-                        paintColor = pixels [x + y * 32];
+                        paintColor = pixels [x + y * IMAGE_SIZE];
                         colorPicker.CurrentColor = paintColor;
                     } else if (currentColorMode == CURRENT_COLOR_MODE.BACKGROUND) {
-                        backgroundColor = pixels [x + y * 32];
+                        backgroundColor = pixels [x + y * IMAGE_SIZE];
                         colorPicker.CurrentColor = backgroundColor;
                     } else if (currentColorMode == CURRENT_COLOR_MODE.GRID) {
-                        gridColor = pixels [x + y * 32];
+                        gridColor = pixels [x + y * IMAGE_SIZE];
                         colorPicker.CurrentColor = gridColor;
                     }
                 } else if (x != currentX || y != currentY) {
                     currentX = x;
                     currentY = y;
-                    pixels [x + y * 32] = paintColor;
+                    pixels [x + y * IMAGE_SIZE] = paintColor;
                     (corpLogo.texture as Texture2D).SetPixels32 (pixels);
                     (corpLogo.texture as Texture2D).Apply ();
                 }

@@ -69,14 +69,14 @@ public class CNPanel : MonoBehaviour {
         int count = 0;
         if (keys != null && keys.Length > 0) {
             foreach (string key in keys) {
-                string key2 = key.Trim ();
-                if (key2 != string.Empty) {
+                string trimmedKey = key.Trim ();
+                if (trimmedKey != string.Empty) {
                     GameObject go = GameObject.Instantiate (cnrowPrefab) as GameObject;
                     CNRow row = go.GetComponent<CNRow> ();
                     row.transform.SetParent (rowContainer);
                     row.transform.localScale = new Vector3 (1, 1, 1);
                     row.transform.localPosition = new Vector3 (0, 0, 0);
-                    row.Init (this, key2);
+                    row.Init (this, trimmedKey);
                 }
                 count++;
                 if (count > 500)

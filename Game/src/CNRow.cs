@@ -61,8 +61,8 @@ public class CNRow : MonoBehaviour {
 		// Reads back the texture shown on the row, so this needs the logo texture to have been set
 		// by Update.
 		Texture2D texture=image.texture as Texture2D;
-		Color32[] data=texture.GetPixels32();
-		cnpanel.EditCorporation(key, text.text, ceoText.text, data);
+		Color32[] pixels=texture.GetPixels32();
+		cnpanel.EditCorporation(key, text.text, ceoText.text, pixels);
 	}
 
 	/// <summary>
@@ -88,9 +88,9 @@ public class CNRow : MonoBehaviour {
 			XmlDocument xmlDoc=new XmlDocument();
 			xmlDoc.XmlResolver=null;
 			// The response is decoded as ASCII, so any non-ASCII bytes in the reply become '?'.
-			string str=System.Text.Encoding.ASCII.GetString(e.Result);
+			string responseText=System.Text.Encoding.ASCII.GetString(e.Result);
 			try{
-				xmlDoc.LoadXml(str);
+				xmlDoc.LoadXml(responseText);
 				XmlNode root;
 				
 				root= xmlDoc.SelectSingleNode("/cn");

@@ -76,7 +76,7 @@ public class CNViewerPanel : MonoBehaviour {
 	public void OnRight(){
 		// With 12 records and 5 rows, maxPages is 3, so the last page index is 2; before the first
 		// reply totalRecords is 0 and this stops paging right.
-		int maxPages=(int)Mathf.Ceil((float)totalRecords/(float)rows.Length);
+		int maxPages=(int)Mathf.Ceil((float)totalRecords/rows.Length);
 		if(currentPage < maxPages-1){
 			currentPage++;
 		}
@@ -95,7 +95,7 @@ public class CNViewerPanel : MonoBehaviour {
 
 	private void GetRandomSeed(){
 		// A new seed gives a new order while the same seed keeps paging stable.
-		randSeed=1+ (int)(UnityEngine.Random.value*Int32.MaxValue)-1;
+		randSeed=(int)(UnityEngine.Random.value*Int32.MaxValue);
 	}
 	
 	void Update () {
