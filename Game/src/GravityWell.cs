@@ -86,9 +86,9 @@ public class GravityWell : UnitManager
     [NonSerialized]
     public int recallRange = 25;
     [NonSerialized]
-    public int stunnerWaveInitialDelay = 180 * 30;
+    public int stunnerWaveInitialDelay = 180 * GameSpace.TICKS_PER_SECOND;
     [NonSerialized]
-    public int stunnerWaveDelay = 120 * 30;
+    public int stunnerWaveDelay = 120 * GameSpace.TICKS_PER_SECOND;
 
     public override bool enemy {
         get { return base.enemy; }
@@ -244,7 +244,7 @@ public class GravityWell : UnitManager
         inGameText.text = val;
     }
 
-    int count = 0;
+    int frameCount = 0;
 
     public override void Update() {
         base.Update();
@@ -254,13 +254,13 @@ public class GravityWell : UnitManager
         if (recallChildParticles) {
             if (!recallRing.activeSelf) recallRing.SetActive(true);
             // Ring scale shrinks from 0.6 toward 0.02 over each 30-frame cycle and then resets.
-            float s = (30 - count % 30) / 30.0f * 0.6f;
+            float s = (30 - frameCount % 30) / 30.0f * 0.6f;
             recallRing.transform.localScale = new Vector3(s, s, 1);
         } else {
             if (recallRing.activeSelf) recallRing.SetActive(false);
         }
 
-        count++;
+        frameCount++;
     }
 
     /// <summary>
@@ -373,7 +373,6 @@ public class GravityWell : UnitManager
             // An interval of 0 or less turns spawning off.
             if (updateCount >= initialDelay + 1) {
                 if (productionInterval > 0 && (updateCount - (initialDelay + 1)) % productionInterval == 0) {
-                    int prodInt = productionInterval;
                     // Every particle in one spawn shares this small random drift. A Vector3 is
                     // assigned to a Vector2, so z is dropped.
                     Vector2 vel = new Vector3(UnityEngine.Random.Range(-0.2f, 0.2f), UnityEngine.Random.Range(-0.2f, 0.2f), 0);
@@ -620,20 +619,20 @@ public class GravityWell : UnitManager
         // The stunner countdown is in ticks and shown at 30 ticks per second. Example: with
         // initial delay 5400 and tick 5000 it shows about 13.3 s.
         if (stunnerWaveCount > 0) {
-            int t;
+            int ticksUntilWave;
             if (updateCount < stunnerWaveInitialDelay) {
-                t = stunnerWaveInitialDelay - updateCount;
+                ticksUntilWave = stunnerWaveInitialDelay - updateCount;
             } else {
                 // Waves are never closer than 30 ticks apart.
                 if (stunnerWaveDelay <= 30) {
                     stunnerWaveDelay = 30;
                 }
-                t = stunnerWaveDelay - ((updateCount - stunnerWaveInitialDelay) % stunnerWaveDelay);
+                ticksUntilWave = stunnerWaveDelay - ((updateCount - stunnerWaveInitialDelay) % stunnerWaveDelay);
             }
 
             SetInGameText("Stunner\n[" 
                 + stunnerWaveCount + " in " 
-                + GameSpace.GetTimeStringSeconds(t / 30.0f, false) 
+                + GameSpace.GetTimeStringSeconds((float)ticksUntilWave / GameSpace.TICKS_PER_SECOND, false) 
                 + " sec]");
             if (updateCount >= stunnerWaveInitialDelay) {
                 int offset = (updateCount - stunnerWaveInitialDelay) % stunnerWaveDelay;
@@ -946,9 +945,9 @@ public class GravityWell : UnitManager
     public override void ReadDataLate() {
         base.ReadDataLate();
         if (((TagCompound)lateData).Contains("lpc"))
-            lastParticleCreated = (Particle)Particles.instance.GetParticleByUIDLoad((int)lateData["lpc"]);
+            lastParticleCreated = Particles.instance.GetParticleByUIDLoad((int)lateData["lpc"]);
         if (((TagCompound)lateData).Contains("lpc2"))
-            lastParticleCreated2 = (Particle)Particles.instance.GetParticleByUIDLoad((int)lateData["lpc2"]);
+            lastParticleCreated2 = Particles.instance.GetParticleByUIDLoad((int)lateData["lpc2"]);
         lateData = null;
     }
 
