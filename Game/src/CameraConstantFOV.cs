@@ -11,6 +11,6 @@ public class CameraConstantFOV : MonoBehaviour {
 	
 	void LateUpdate () {
 		// At 16:9 with fov 20 this gives 20*4/3/(16/9) = 15 degrees.
-		cam.fieldOfView=fov*4f/3f / ((float)Screen.width/(float)Screen.height);
+		cam.fieldOfView=fov*4f/3f / ((float)Screen.width/Screen.height);
 	}
 }

@@ -45,7 +45,7 @@ public class Circle : MonoBehaviour {
 		Vector2[] uvs=new Vector2[pointCount*2];
 		int[] tris=new int[pointCount*2*3];
 		for(int i=0; i<pointCount; i++){
-			float angle=((float)i/(float)pointCount)*Mathf.PI*2.0f;
+			float angle=((float)i/pointCount)*Mathf.PI*2.0f;
 			float xpos=size*Mathf.Cos(angle);
 			float ypos=size*Mathf.Sin(angle);
 			float xposInner=(size-actualLineThickness)*Mathf.Cos(angle);

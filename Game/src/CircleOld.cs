@@ -25,7 +25,7 @@ public class CircleOld : MonoBehaviour {
 		// One extra point repeats the first one at angle 2π so the outline closes.
 		lineRenderer.SetVertexCount(pointCount+1);
 		for(int i=0; i<=pointCount; i++){
-			float angle=((float)i/(float)pointCount)*Mathf.PI*2.0f;
+			float angle=((float)i/pointCount)*Mathf.PI*2.0f;
 			float xpos=size*Mathf.Cos(angle);
 			float ypos=size*Mathf.Sin(angle);
 			Vector3 pos=new Vector3(xpos,ypos,0);

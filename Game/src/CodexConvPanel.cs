@@ -21,13 +21,12 @@ public class CodexConvPanel : MonoBehaviour {
 		// stay "AudioController".
 		if(!GameObject.Find("AudioController")){
 			Debug.Log ("Created AudioController");
-			GameObject ac=Instantiate(audioControllerRef) as GameObject;
+			GameObject ac=Instantiate(audioControllerRef);
 			ac.name="AudioController";
 		}
 
 		TextAsset ta=Resources.Load("Codex") as TextAsset;
-		string text=Encoding.UTF8.GetString(ta.bytes);
-		codex.text=text;
+		codex.text=Encoding.UTF8.GetString(ta.bytes);
 
 		ShowPanel(0);
 		AudioController.SetMusicPlaylist(new string[]{"Codex"});

@@ -209,16 +209,16 @@ public class ProceduralMap
 		int multY = (1 + settings.mapMultiplierY);
 
 		// common params
-		float frq3 = (1.0f + settings.mapAmplitude/50.0f);
-		// The non-seamless path doubles the noise frequency to give about as many land features as
+		float amplitude = (1.0f + settings.mapAmplitude/50.0f);
+		// The non-seamless path doubles the noise amplitude to give about as many land features as
 		// the seamless path.
 		if (! seamlessMap)
-			frq3 *= 2.0f; // To have the same amount of land structures as with seamless map;
+			amplitude *= 2.0f; // To have the same amount of land structures as with seamless map;
 
-		float frq4 = 0.33333333f / 2.0f;
-		float frq5 = 5.0f;
+		float persistence = 0.33333333f / 2.0f;
+		float lacunarity = 5.0f;
 		if (seamlessMap)
-			frq5 = frq5/3.0f;
+			lacunarity = lacunarity/3.0f;
 
 		bool erosion = false;
 
@@ -245,9 +245,9 @@ public class ProceduralMap
 
 				float level = 0;
 				if (seamlessMap)
-					level = nGen.SeamlessNoise (settings.mapPanX + x + 1, settings.mapPanY + y + 1, settings.mapWidth, settings.mapHeight, erosion, baseIndex, multX, multY, frq3, frq5, frq4);
+					level = nGen.SeamlessNoise (settings.mapPanX + x + 1, settings.mapPanY + y + 1, settings.mapWidth, settings.mapHeight, erosion, baseIndex, multX, multY, amplitude, lacunarity, persistence);
 				else
-					level = sng.coherentNoise (settings.mapPanX + x + 1, settings.mapPanY + y + 1, baseIndex, multX, multY, frq3, frq5, frq4);
+					level = sng.coherentNoise (settings.mapPanX + x + 1, settings.mapPanY + y + 1, baseIndex, multX, multY, amplitude, lacunarity, persistence);
 
 				//fix to range 0..1
 				level = (level + 1.0f)/2.0f;     
@@ -722,8 +722,8 @@ public class ProceduralMap
 			int count = mapEnemyRand.Next (1, 4); // 1, 2, or 3 stunners
 			// Delays are in frames at 30 per second: the first spawn comes after 3 to 6 minutes,
 			// and later spawns every 2 to 4 minutes, with both ends included.
-			int initialDelay = mapEnemyRand.Next (30 * 60 * 3, 30 * 60 * 6 + 1);
-			int delay = mapEnemyRand.Next (30 * 60 * 2, 30 * 60 * 4 + 1);
+			int initialDelay = mapEnemyRand.Next (GameSpace.TICKS_PER_SECOND * 60 * 3, GameSpace.TICKS_PER_SECOND * 60 * 6 + 1);
+			int delay = mapEnemyRand.Next (GameSpace.TICKS_PER_SECOND * 60 * 2, GameSpace.TICKS_PER_SECOND * 60 * 4 + 1);
 
 			e.cellX = x;
 			e.cellY = y;
@@ -896,8 +896,7 @@ public class ProceduralMap
 			}
 			else {
 				// Larger values mean slower emission. Small values mean large forces. (Seems backwards, but ...)
-				int interval = Mathf.RoundToInt (30f / settings.playerEmitterRate);
-				rate = interval;
+				rate = Mathf.RoundToInt (30f / settings.playerEmitterRate);
 			}
 
 			rate *= particleCount;
@@ -1063,56 +1062,56 @@ public class ProceduralMap
 		Color[] shipPixels = manager.previewShipSpawnerIcon.GetPixels ();
 			
 		// Energy sources (of each type)			
-		int pixelWidth = 11; // icons are 11 pixels wide
-		int halfPixel = pixelWidth / 2;
+		int iconWidth = 11; // icons are 11 pixels wide
+		int halfIconWidth = iconWidth / 2;
 		// All icons are merged into this one array and written back in a single SetPixels call.
 		// Later loops draw over earlier ones, so emitters end up on top of spawners, and spawners
 		// on top of resources.
 		Color[] pixels = tex.GetPixels ();
 		foreach (MapEnergySource enSource in energySources)
 		{
-			MergePixels (enSource.cellX-halfPixel, enSource.cellY-halfPixel, tex.width, pixelWidth, energySourcePixels, pixels);
+			MergePixels (enSource.cellX-halfIconWidth, enSource.cellY-halfIconWidth, tex.width, iconWidth, energySourcePixels, pixels);
 			// The enemy mine icon is blended over the energy source icon already drawn at the same
 			// spot, so both show.
 			if (enSource.enemyAndBuilt)
 			{
 				// blend the enemy grav mine onto the energy source
-				MergePixels (enSource.cellX-halfPixel, enSource.cellY-halfPixel, tex.width, pixelWidth, enemyEnergyPixels, pixels);
+				MergePixels (enSource.cellX-halfIconWidth, enSource.cellY-halfIconWidth, tex.width, iconWidth, enemyEnergyPixels, pixels);
 			}
 		}
 
 		// Energy Pods
 		foreach (MapEnergyPod pod in energyPods)
 		{
-			MergePixels (pod.cellX-halfPixel, pod.cellY-halfPixel, tex.width, pixelWidth, energyPodPixels, pixels);
+			MergePixels (pod.cellX-halfIconWidth, pod.cellY-halfIconWidth, tex.width, iconWidth, energyPodPixels, pixels);
 		}
 
 		// Amp Gems
 		foreach (MapAmpGem gem in ampGems)
 		{
-			MergePixels (gem.cellX-halfPixel, gem.cellY-halfPixel, tex.width, pixelWidth, ampGemPixels, pixels);
+			MergePixels (gem.cellX-halfIconWidth, gem.cellY-halfIconWidth, tex.width, iconWidth, ampGemPixels, pixels);
 		}
 
 		// Amp Gem Factory
 		foreach (MapAmpGemFactory factory in ampGemFactories)
 		{
-			MergePixels (factory.cellX-halfPixel, factory.cellY-halfPixel, tex.width, pixelWidth, ampGemFactoryPixels, pixels);
+			MergePixels (factory.cellX-halfIconWidth, factory.cellY-halfIconWidth, tex.width, iconWidth, ampGemFactoryPixels, pixels);
 		}
 
 		// Stunner Spawner
 		foreach (MapStunnerSpawner ss in stunnerSpawners)
 		{
-			MergePixels (ss.cellX-halfPixel, ss.cellY-halfPixel, tex.width, pixelWidth, stunnerSpawnerPixels, pixels);
+			MergePixels (ss.cellX-halfIconWidth, ss.cellY-halfIconWidth, tex.width, iconWidth, stunnerSpawnerPixels, pixels);
 		}
 
 		foreach (MapDoppelSpawner ds in doppelSpawners)
 		{
-			MergePixels (ds.cellX-halfPixel, ds.cellY-halfPixel, tex.width, pixelWidth, doppelPixels, pixels);
+			MergePixels (ds.cellX-halfIconWidth, ds.cellY-halfIconWidth, tex.width, iconWidth, doppelPixels, pixels);
 		}
 
 		foreach (MapShipSpawner ss in shipSpawners)
 		{
-			MergePixels (ss.cellX-halfPixel, ss.cellY-halfPixel, tex.width, pixelWidth, shipPixels, pixels);
+			MergePixels (ss.cellX-halfIconWidth, ss.cellY-halfIconWidth, tex.width, iconWidth, shipPixels, pixels);
 		}
 
 
@@ -1121,11 +1120,11 @@ public class ProceduralMap
 		{
 			if (em.enemy)
 			{
-				MergePixels (em.cellX-halfPixel, em.cellY-halfPixel, tex.width, pixelWidth, emitterPixels, pixels);
+				MergePixels (em.cellX-halfIconWidth, em.cellY-halfIconWidth, tex.width, iconWidth, emitterPixels, pixels);
 			}
 			else
 			{
-				MergePixels (em.cellX-halfPixel, em.cellY-halfPixel, tex.width, pixelWidth, playerEmitterPixels, pixels);
+				MergePixels (em.cellX-halfIconWidth, em.cellY-halfIconWidth, tex.width, iconWidth, playerEmitterPixels, pixels);
 			}
 		}
 
@@ -1145,12 +1144,12 @@ public class ProceduralMap
 		// The destination height is derived from the flat pixel array, so dstPixels must hold
 		// whole rows of dstW pixels.
 		int dstH = dstPixels.Length / dstW;
-		for (int channelIndex = 0; channelIndex < srcPixels.Length; channelIndex++) 
+		for (int srcIndex = 0; srcIndex < srcPixels.Length; srcIndex++) 
 		{
 			// The source is read as rows of srcW pixels, so srcW must match the width the icon
 			// pixels are laid out in.
-			int x = channelIndex % srcW;
-			int y = channelIndex / srcW;
+			int x = srcIndex % srcW;
+			int y = srcIndex / srcW;
 
 			// Icons centred near an edge are clipped per pixel rather than skipped, so part of an
 			// icon can still show.
@@ -1159,7 +1158,7 @@ public class ProceduralMap
 				int i = dstX + x + ((dstY + y) * dstW);
 
 				// overlay only changes the color if it has an alpha
-				Color c = srcPixels [channelIndex];
+				Color c = srcPixels [srcIndex];
 				// The icon's own alpha is the blend weight: 0 keeps the map pixel and 1 replaces
 				// it. The result is forced opaque so the preview never gains transparency.
 				Color mc = Color.Lerp (dstPixels [i], c, c.a);

@@ -97,7 +97,7 @@ public class SaveLoadMenuManager : MonoBehaviour {
 
 		// Holds the highest N among names of the form "save-N", matched case-insensitively.
 		// Non-numeric suffixes are ignored. Example: save-2, Save-10 and save-x suggest save-11.
-		int nextSaveID = -1;
+		int highestSaveNum = -1;
 		foreach (FileInfo f in files) {
 			//Instantiate entry
 			GameObject row = GameObject.Instantiate(saveGameEntryPrefab);
@@ -114,16 +114,16 @@ public class SaveLoadMenuManager : MonoBehaviour {
 				string fileNumChop = fileChop.ToLower().Substring(5,fileChop.Length - 5);
 				int fileNum;
 				if (int.TryParse(fileNumChop,out fileNum)) {
-					if (fileNum > nextSaveID) {
-						nextSaveID = fileNum;
+					if (fileNum > highestSaveNum) {
+						highestSaveNum = fileNum;
 					}
 				}
 			}
 		}
 
 		string nextSaveFilename;
-		if (nextSaveID > -1) {
-			nextSaveFilename = "save-" + (nextSaveID + 1).ToString();
+		if (highestSaveNum > -1) {
+			nextSaveFilename = "save-" + (highestSaveNum + 1).ToString();
 		} else {
 			nextSaveFilename = "save-1";
 		}

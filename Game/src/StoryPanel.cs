@@ -33,9 +33,8 @@ public class StoryPanel : MonoBehaviour {
 			completeText.gameObject.SetActive(false);
 		} else {
 			if (missionName != "Codex" && missionName != "Epilogue") {
-				int playTime = mcd.bestCompletionTime;
 				// The stored time is divided by 30 before formatting, e.g. 5400 becomes 180.
-				timeText.text = GameSpace.GetTimeString(playTime / 30.0f);
+				timeText.text = GameSpace.GetTimeString((float)mcd.bestCompletionTime / GameSpace.TICKS_PER_SECOND);
 			}
 			completeText.gameObject.SetActive(mcd.playCount > 0);
 		}
