@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using P = GravityWell.ENEMYPATTERN;
 
-/// <summary>In play (issue 8): emitters, ships from the build list, characters, effects and ship pickups, in a running mission.</summary>
+/// <summary>In play: emitters, ships from the build list, characters, effects and ship pickups, in a running mission.</summary>
 public class InPlayTests {
 	/// <summary>An empty 128x128 mission in the game scene, loaded; from now on each frame is one tick.</summary>
 	internal static GameSpace Mission(bool edit = false) {
@@ -169,7 +169,7 @@ public class InPlayTests {
 		CommandModule cm = b.commandModule;
 		Assert.True(cm.buildShipButton == b && b.character.inUse && cm.shipPlan is Ship0 && cm.totalHullSize == 41);
 		// the info panel promises half the cost in seconds: 30 ticks a second
-		Assert.Equal(ShipPlan.GetCommandModuleBuildCost1(Ship0.shipPlan), cm.BUILD_COST);
+		Assert.Equal(ShipPlan.GetCommandModuleBuildCostFromPlan(Ship0.shipPlan), cm.BUILD_COST);
 		TestSetup.Frames(cm.BUILD_COST * 15 / 2);
 		Assert.Equal("50%", b.cmtext.text);
 		TestSetup.Frames(cm.BUILD_COST * 15 / 2);

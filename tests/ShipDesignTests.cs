@@ -9,7 +9,7 @@ using Xunit;
 using MP = ShipPlan.ModulePlan;
 using MT = ShipPlan.ModuleType;
 
-/// <summary>Issue 6 (ship designs) and the ship-file NBT round trip of issue 4.</summary>
+/// <summary>Ship designs, and the ship file's NBT round trip.</summary>
 public class ShipDesignTests {
 	static readonly string[] stockNames = { "Lathe", "Destroyer", "Joven", "Cruiser", "MicroTank", "Tanker", "Grabber", "Hammer", "Wolf", "Marauder", "Discharger", "BigNose", "C. Class", "Carrier", "Varro" };
 
@@ -137,10 +137,10 @@ public class ShipDesignTests {
 		// Hull 1, armour 11 (3), half hull (0.5), quarter armour (0.75), unused 10 (counted, free), none.
 		int size; float cost;
 		int[,] hull = { { 1, 11, 2, 16, 10, 0, 1, 1, 1, 1, 1 } };
-		ShipPlan.GetHullSizeAndCost1(out size, out cost, hull);
+		ShipPlan.GetHullSizeAndCostFromPlan(out size, out cost, hull);
 		Assert.Equal((10, 10.25f), (size, cost));
-		Assert.Equal(5 + 115 + 10, ShipPlan.GetTotalCost1(hull, new List<MP> { new MP(MT.CANNON, 0, 0), new MP(MT.MK7, 0, 0) }));
-		Assert.Equal(28, ShipPlan.GetCommandModuleBuildCost1(Design("big", 109, 1).hullPlan));
+		Assert.Equal(5 + 115 + 10, ShipPlan.GetTotalCostFromPlan(hull, new List<MP> { new MP(MT.CANNON, 0, 0), new MP(MT.MK7, 0, 0) }));
+		Assert.Equal(28, ShipPlan.GetCommandModuleBuildCostFromPlan(Design("big", 109, 1).hullPlan));
 	}
 
 	/// <summary>The browser with its rows, modal and editor, built switched off, then switched on.</summary>

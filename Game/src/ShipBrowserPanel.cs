@@ -190,9 +190,9 @@ public class ShipBrowserPanel : MonoBehaviour {
                 ShipEntry[] shipEntries = shipFilePanel.transform.GetComponentsInChildren<ShipEntry>();
                 foreach (ShipEntry se in shipEntries) {
                     if (!se.dead) {
-                        BuildShipItem beitemp = se.GetComponent<BuildShipItem>();
-                        beitemp.Init(se.file);
-                        elop.buildShipContainer = beitemp;
+                        BuildShipItem buildShipItem = se.GetComponent<BuildShipItem>();
+                        buildShipItem.Init(se.file);
+                        elop.buildShipContainer = buildShipItem;
                         break;
                     }
                 }
@@ -580,8 +580,7 @@ public class ShipBrowserPanel : MonoBehaviour {
         WWW www = new WWW(url, form);
         yield return www;
         try {
-            byte[] data = www.bytes;
-            string result = Decompress(data);
+            string result = Decompress(www.bytes);
             if (result.Length > 0 && result[0] == '2') {
             } else {
                 GetShipsFromData(XDocument.Parse(result));
@@ -600,16 +599,14 @@ public class ShipBrowserPanel : MonoBehaviour {
                     select new { i = rec.Element("i").Value, t = rec.Element("t").Value, p = rec.Element("p").Value, d = rec.Element("d").Value };
         //then loop that, creating it and adding to the list
         foreach (var rec in query) {
-            OnlineShip os = new OnlineShip(int.Parse(rec.i), int.Parse(rec.t), int.Parse(rec.p), rec.d);
-            onlineShipList.Add(os);
+            onlineShipList.Add(new OnlineShip(int.Parse(rec.i), int.Parse(rec.t), int.Parse(rec.p), rec.d));
         }
     }
     string Decompress(byte[] gzip) {//We require gzip because this decompressor doesn't ascribe to the BOM 
         MemoryStream originalStream = new MemoryStream(gzip);
         GZipInputStream stream = new GZipInputStream(originalStream);//Using the SharpZipLib product
         StreamReader streamReader = new StreamReader(stream);
-        string whohoo = streamReader.ReadToEnd();
-        return whohoo;
+        return streamReader.ReadToEnd();
     }
     bool showOnlineShipPagePending = false;
     void ShowOnlineShipPage() {//We don't do GetShipsFromData at all, this goes right to showing what we have now - used because of sequence 
@@ -685,7 +682,7 @@ public class ShipBrowserPanel : MonoBehaviour {
         if (viewMode == VIEWMODE.ONLINE && retrievingOnlineShips == true) {//online is being handled let out some logic
             return;
         }
-        pageCount = Mathf.CeilToInt((float)shipsViewing.Count / (float)SHIPS_PER_PAGE);
+        pageCount = Mathf.CeilToInt((float)shipsViewing.Count / SHIPS_PER_PAGE);
         if (currentPage < (pageCount - 1) || (viewMode == VIEWMODE.ONLINE && onlineShipList.Count >= SHIPS_PER_PAGE)) {
             currentPage++;
             if (viewMode == VIEWMODE.CUSTOM) {
@@ -734,14 +731,14 @@ public class ShipBrowserPanel : MonoBehaviour {
         customControlPanel.SetActive(true);
         viewMode = VIEWMODE.CUSTOM;
         //we have to do this after one frame to allow sizes to refresh right
-        Invoke("DelayedRefreshShipList", 0.033333335f);
+        Invoke("DelayedRefreshShipList", 1f / 30f);
     }
 
     public void OnlineClicked() {
         stockControlPanel.SetActive(false);
         customControlPanel.SetActive(true);
         viewMode = VIEWMODE.ONLINE;
-        Invoke("DelayedRefreshShipList", 0.033333335f);
+        Invoke("DelayedRefreshShipList", 1f / 30f);
     }
 
     void DelayedRefreshShipList() {

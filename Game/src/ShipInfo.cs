@@ -71,14 +71,14 @@ public class ShipInfo : MonoBehaviour {
 	/// A zero count shows "-". Built/total appears only once the command module exists and has
 	/// finished building; before that only the total is shown. Needs buildShipButton to be set.
 	/// </summary>
-	void SetCount( Text text, int built, int val ) {
-		if( val == 0 ) {
+	void SetCount( Text text, int built, int total ) {
+		if( total == 0 ) {
 			text.text = "-";
 		} else {
 			if( buildShipButton.commandModule != null && !buildShipButton.commandModule.isBuilding ) {
-				text.text = built + "/" + val;
+				text.text = built + "/" + total;
 			} else {
-				text.text = val.ToString();
+				text.text = total.ToString();
 			}
 		}
 	}
@@ -89,14 +89,14 @@ public class ShipInfo : MonoBehaviour {
 		infoLabelText.text = "CM Cost:";
 		info2LabelText.text = "Hull Size:";
 		
-		int totalBuildCost = ShipPlan.GetCommandModuleBuildCost1( bsd.hullPlan );
+		int totalBuildCost = ShipPlan.GetCommandModuleBuildCostFromPlan( bsd.hullPlan );
 		// Build time is half the cost in whole seconds, by integer division: cost 301 shows "301
 		// (150 sec)".
 		infoText.text = ( totalBuildCost ).ToString() + " (" + ( totalBuildCost / 2 ).ToString() + " sec)";
 
 		int hullSize;
 		float cost;
-		ShipPlan.GetHullSizeAndCost1( out hullSize, out cost, bsd.hullPlan );
+		ShipPlan.GetHullSizeAndCostFromPlan( out hullSize, out cost, bsd.hullPlan );
 		info2Text.text = hullSize.ToString();
 	}
 
@@ -214,7 +214,7 @@ public class ShipInfo : MonoBehaviour {
 					// Info2 text
 					int hullBuilt = cm.scannedHullCount - cm.hullToBuildCount;
 					int hullMax = cm.totalHullSize;
-					float percentBuiltHull = (float)hullBuilt/(float)hullMax;
+					float percentBuiltHull = (float)hullBuilt/hullMax;
 					int percentIntHull = (int)( percentBuiltHull * 100f );
 					// The percentage is capped at 99, and it is shown only while hullBuilt is
 					// below hullMax.
@@ -242,13 +242,13 @@ public class ShipInfo : MonoBehaviour {
 						infoText.text = "Prebuilt";
 					}
 					else{
-						int totalBuildCost = ShipPlan.GetCommandModuleBuildCost1( buildShipButton.hullPlan );
+						int totalBuildCost = ShipPlan.GetCommandModuleBuildCostFromPlan( buildShipButton.hullPlan );
 						infoText.text = ( totalBuildCost ).ToString() + " (" + ( totalBuildCost / 2 ).ToString() + " sec)";
 					}
 
 					int hullSize;
 					float cost;
-					ShipPlan.GetHullSizeAndCost1( out hullSize, out cost, buildShipButton.hullPlan );
+					ShipPlan.GetHullSizeAndCostFromPlan( out hullSize, out cost, buildShipButton.hullPlan );
 					info2Text.text = hullSize.ToString();
 				}
 			}

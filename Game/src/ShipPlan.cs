@@ -117,38 +117,38 @@ public class ShipPlan {
 		return GetHullCenter() - new Vector2(commandModuleX, commandModuleY);
 	}
 
-	public static int GetTotalCost1(int[,] hullPlan, List<ModulePlan> inventoryModules) {
-		int cmBuildCost = GetCommandModuleBuildCost1(hullPlan);
+	public static int GetTotalCostFromPlan(int[,] hullPlan, List<ModulePlan> inventoryModules) {
+		int cmBuildCost = GetCommandModuleBuildCostFromPlan(hullPlan);
         int modulesCost = GetModulesCost(inventoryModules);
 		int hullSize;
 		float hullCost;
-		GetHullSizeAndCost1(out hullSize, out hullCost, hullPlan);
+		GetHullSizeAndCostFromPlan(out hullSize, out hullCost, hullPlan);
 		return cmBuildCost + modulesCost + (int)hullCost;
 	}
 
-	public static int GetTotalCost2(Dictionary<Tuple<int, int>, HullSectionImage> editHull, 
+	public static int GetTotalCostFromEditHull(Dictionary<Tuple<int, int>, HullSectionImage> editHull, 
 		List<ModulePlan> inventoryModules
 	) {
-		int cmBuildCost = GetCommandModuleBuildCost2(editHull);
+		int cmBuildCost = GetCommandModuleBuildCostFromEditHull(editHull);
 		int modulesCost = GetModulesCost(inventoryModules);
 		int hullSize;
 		float hullCost;
-		GetHullSizeAndCost2(out hullSize, out hullCost, editHull);
+		GetHullSizeAndCostFromEditHull(out hullSize, out hullCost, editHull);
 		return cmBuildCost + modulesCost + (int)hullCost;
 	}
 
-	public static int GetCommandModuleBuildCost1(int[,] hullPlan) {
+	public static int GetCommandModuleBuildCostFromPlan(int[,] hullPlan) {
 		int hullSize;
 		float hullCost;
-		GetHullSizeAndCost1(out hullSize, out hullCost, hullPlan);
+		GetHullSizeAndCostFromPlan(out hullSize, out hullCost, hullPlan);
 		return GetCommandModuleCostFromHullSize(hullSize);
 	}
 
-	public static int GetCommandModuleBuildCost2(Dictionary<Tuple<int, int>, HullSectionImage> editHull
+	public static int GetCommandModuleBuildCostFromEditHull(Dictionary<Tuple<int, int>, HullSectionImage> editHull
 	) {
 		int hullSize;
 		float hullCost;
-		GetHullSizeAndCost2(out hullSize, out hullCost, editHull);
+		GetHullSizeAndCostFromEditHull(out hullSize, out hullCost, editHull);
 		return GetCommandModuleCostFromHullSize(hullSize);
 	}
 
@@ -163,9 +163,9 @@ public class ShipPlan {
 	public int GetCommandModuleBuildCost(Dictionary<Tuple<int, int>, HullSectionImage> editHull = null
 	) {
 		if (editHull != null) {
-			return GetCommandModuleBuildCost2(editHull);
+			return GetCommandModuleBuildCostFromEditHull(editHull);
 		} else {
-			return GetCommandModuleBuildCost1(hullPlan);
+			return GetCommandModuleBuildCostFromPlan(hullPlan);
 		}
 	}
 
@@ -189,7 +189,7 @@ public class ShipPlan {
 	/// Counts every non-NONE cell whose value lies in 0..19 and sums its build cost. Values outside
 	/// that range are skipped rather than cast to a hull type.
 	/// </summary>
-	public static void GetHullSizeAndCost1(out int hullSize, out float hullCost, int[,] hullPlan
+	public static void GetHullSizeAndCostFromPlan(out int hullSize, out float hullCost, int[,] hullPlan
 	) {
 		hullSize = 0;
 		hullCost = 0;
@@ -200,9 +200,9 @@ public class ShipPlan {
 					HullSection.HullType hullType = (HullSection.HullType)v; 
 					if (hullType != HullSection.HullType.NONE) {
 						hullSize++;
-						float c, mh;
-						HullSection.GetBuildCostAndHealth(hullType, out c, out mh);
-						hullCost += c;
+						float cost, maxHealth;
+						HullSection.GetBuildCostAndHealth(hullType, out cost, out maxHealth);
+						hullCost += cost;
 					}
 				}
 			}
@@ -210,10 +210,10 @@ public class ShipPlan {
 	}
 
 	/// <summary>
-	/// Same rules as GetHullSizeAndCost1, applied to the editor's cell images instead of the plan
+	/// Same rules as GetHullSizeAndCostFromPlan, applied to the editor's cell images instead of the plan
 	/// grid.
 	/// </summary>
-	public static void GetHullSizeAndCost2(out int hullSize, out float hullCost,
+	public static void GetHullSizeAndCostFromEditHull(out int hullSize, out float hullCost,
 		Dictionary<Tuple<int, int>, HullSectionImage> editHull
 	) {
 		hullSize = 0;
@@ -224,9 +224,9 @@ public class ShipPlan {
 				HullSection.HullType hullType = (HullSection.HullType)v; 
 				if (hullType != HullSection.HullType.NONE) {
 					hullSize++;
-					float c, mh;
-					HullSection.GetBuildCostAndHealth(hullType, out c, out mh);
-					hullCost += c;
+					float cost, maxHealth;
+					HullSection.GetBuildCostAndHealth(hullType, out cost, out maxHealth);
+					hullCost += cost;
 				}
 			}
 		}
@@ -238,9 +238,9 @@ public class ShipPlan {
 		hullSize = 0;
 		hullCost = 0;
 		if (editHull != null) {
-			GetHullSizeAndCost2(out hullSize, out hullCost, editHull);
+			GetHullSizeAndCostFromEditHull(out hullSize, out hullCost, editHull);
 		} else {
-			GetHullSizeAndCost1(out hullSize, out hullCost, hullPlan);
+			GetHullSizeAndCostFromPlan(out hullSize, out hullCost, hullPlan);
 		}
 	}
 
@@ -489,9 +489,9 @@ public class ShipPlan {
 			return matches;
 		}
 
-		int limit = 0;
+		int iterations = 0;
 		do {
-			limit++;
+			iterations++;
 			hs = scanQueue.Dequeue();
 			float e = hs.GetEnergyNeeded();
 			if (e > 0) {
@@ -532,7 +532,7 @@ public class ShipPlan {
 					}
 				}
 			}
-		} while (scanQueue.Count > 0 && limit < 99999);
+		} while (scanQueue.Count > 0 && iterations < 99999);
 		return matches;
 	}
 
@@ -615,17 +615,17 @@ public class ShipPlan {
 	public Texture2D GetBaseHeightTexture() {
 		int wc = GetHullWidth();
 		int hc = GetHullHeight();
-		int W = wc * textureCellSize;
-		int H = hc * textureCellSize;
-		Color32[] pixels = new Color32[W * H];
+		int textureWidth = wc * textureCellSize;
+		int textureHeight = hc * textureCellSize;
+		Color32[] pixels = new Color32[textureWidth * textureHeight];
 
 		for (int cy = 0; cy < hc; cy++) {
 			for (int cx = 0; cx < wc; cx++) {
-				ShipPlan.DrawTextureShape(textureCellSize, hullPlan, pixels, W, H, cx, cy);
+				ShipPlan.DrawTextureShape(textureCellSize, hullPlan, pixels, textureWidth, textureHeight, cx, cy);
 			}
 		}
-		DrawHeightMap(pixels, W, H);
-		Color32[] normals = NormalFromHeight.GetNormalMap(pixels, W, H, 4f);
+		DrawHeightMap(pixels, textureWidth, textureHeight);
+		Color32[] normals = NormalFromHeight.GetNormalMap(pixels, textureWidth, textureHeight, 4f);
 		Color32[] normalsAndHeight = new Color32[normals.Length * 2];
 		normals.CopyTo(normalsAndHeight, 0);
 		normals.CopyTo(normalsAndHeight, normals.Length);
@@ -666,36 +666,36 @@ public class ShipPlan {
 		// (0.707*d), returning the first radius that hits transparency. This approximates the true
 		// nearest distance.
 		for (int d = 0; d < maxEdgeD; d++) {
-			if (GetAlpha(pixels, textureWidth, textureHeight, x + d, y)) {
+			if (IsTransparent(pixels, textureWidth, textureHeight, x + d, y)) {
 				return d;
 			}
-			if (GetAlpha(pixels, textureWidth, textureHeight, x - d, y)) {
+			if (IsTransparent(pixels, textureWidth, textureHeight, x - d, y)) {
 				return d;
 			}
-			if (GetAlpha(pixels, textureWidth, textureHeight, x, y + d)) {
+			if (IsTransparent(pixels, textureWidth, textureHeight, x, y + d)) {
 				return d;
 			}
-			if (GetAlpha(pixels, textureWidth, textureHeight, x, y - d)) {
+			if (IsTransparent(pixels, textureWidth, textureHeight, x, y - d)) {
 				return d;
 			}
-			int id = (int)(0.707f * d);
-			if (GetAlpha(pixels, textureWidth, textureHeight, x + id, y + id)) {
+			int diagonal = (int)(0.707f * d);
+			if (IsTransparent(pixels, textureWidth, textureHeight, x + diagonal, y + diagonal)) {
 				return d;
 			}
-			if (GetAlpha(pixels, textureWidth, textureHeight, x - id, y + id)) {
+			if (IsTransparent(pixels, textureWidth, textureHeight, x - diagonal, y + diagonal)) {
 				return d;
 			}
-			if (GetAlpha(pixels, textureWidth, textureHeight, x - id, y - id)) {
+			if (IsTransparent(pixels, textureWidth, textureHeight, x - diagonal, y - diagonal)) {
 				return d;
 			}
-			if (GetAlpha(pixels, textureWidth, textureHeight, x + id, y - id)) {
+			if (IsTransparent(pixels, textureWidth, textureHeight, x + diagonal, y - diagonal)) {
 				return d;
 			}
 		}
 		return -1;
 	}
 	
-	private bool GetAlpha(
+	private bool IsTransparent(
 		Color32[] pixels, int textureWidth, int textureHeight, int x, int y) {
 		// Anything outside the texture counts as transparent, so the hull border always reads as
 		// an edge.
@@ -791,7 +791,7 @@ public class ShipPlan {
 			int[] hp = (int[])tag["hp"];
 			this.hullPlan = new int[hw, hh];
 			for (int i = 0; i < hp.Length; i++) {
-				this.hullPlan[i % hw, (int)(i / hw)] = hp[i];
+				this.hullPlan[i % hw, i / hw] = hp[i];
 			}
 		}
 	}
@@ -872,12 +872,11 @@ public class ShipPlan {
 		tag.Add("n", new TagString(GetDataName()));
 		int w = GetHullWidth();
 		int h = GetHullHeight();
-		TagList hsList = new TagList(10);
+		TagList hsList = new TagList(Tag.TAG_COMPOUND);
 		for (int i = 0; i < w * h; i++) {
-			HullSection hs = hullSections[i % w, (int)(i / w)];
+			HullSection hs = hullSections[i % w, i / w];
 			if (hs != null) {
-				TagCompound iTag = hs.WriteData();
-				hsList.Add(iTag);
+				hsList.Add(hs.WriteData());
 			}
 		}
 		tag.Add("h", hsList);
@@ -899,7 +898,7 @@ public class ShipPlan {
 			int[] hp = new int[phw * phh];
 			for (int y = 0; y < phh; y++) {
 				for (int x = 0; x < phw; x++) {
-					hp[x + y * phw] = (int)hullPlan[x, y];
+					hp[x + y * phw] = hullPlan[x, y];
 				}
 			}
 			tag.Add("hp", new TagIntArray(hp));
