@@ -127,9 +127,9 @@ public class BuildShipButton : BuildShipContainer, IPointerClickHandler, IPointe
 					}
 					// Example: scannedHullCount 40, hullToBuildCount 10, totalHullSize 40 gives
 					// 30/40, or 75%.
-					int unbuiltCount = commandModule.scannedHullCount - commandModule.hullToBuildCount;
+					int builtCount = commandModule.scannedHullCount - commandModule.hullToBuildCount;
 					int totalCount = commandModule.totalHullSize;
-					int percent = (int)((float)unbuiltCount/totalCount*100);
+					int percent = (int)((float)builtCount/totalCount*100);
 					// Capped at 99 so the label never reads 100% while hullToBuildCount is still
 					// above zero.
 					if (percent==100) {
@@ -226,23 +226,23 @@ public class BuildShipButton : BuildShipContainer, IPointerClickHandler, IPointe
 	
 	public void OnDeleteClicked() {
 		// Checked before deletion because the loadout panels may be editing this very container.
-		BuildShipContainer artificalBSC = null;
+		BuildShipContainer editedContainer = null;
 		if (GameSpace.instance.openingPanel.gameObject.activeSelf) {
-			artificalBSC = GameSpace.instance.openingPanel.elop.buildShipContainer;
+			editedContainer = GameSpace.instance.openingPanel.elop.buildShipContainer;
 		}
 		if (GameSpace.instance.gameControls.editLoadoutPanel.activeSelf) {
-			artificalBSC = GameSpace.instance.gameControls.editLoadoutPanel.GetComponent<EditLoadoutPanel>().buildShipContainer;
+			editedContainer = GameSpace.instance.gameControls.editLoadoutPanel.GetComponent<EditLoadoutPanel>().buildShipContainer;
 		}
-		bool closeArtBSC = false;
-		if (artificalBSC==this) {
-			closeArtBSC = true;
+		bool resetEditor = false;
+		if (editedContainer==this) {
+			resetEditor = true;
 		}
 		// Cancel runs before the button is removed, so no pending action still refers to it.
 		GameSpace.instance.gameControls.Cancel(false);
 		GameSpace.instance.buildPanel.DeleteBuildButton(gameObject);
 		// After deleting the design the panel was editing, it is moved to the Ship99 preset and
 		// re-binds to its own container.
-		if (closeArtBSC) {
+		if (resetEditor) {
 			if (GameSpace.instance.openingPanel.gameObject.activeSelf) {
 				GameSpace.instance.openingPanel.elop.shipType = "Ship99";
 				GameSpace.instance.openingPanel.elop.AssignSelfBSC();
@@ -263,8 +263,8 @@ public class BuildShipButton : BuildShipContainer, IPointerClickHandler, IPointe
 		if (GameSpace.instance.headquartersShipBuiltCount==0) {
 			return false;
 		}
-		foreach (CommandModule commandModule in GameSpace.instance.headquartersShips) {
-			if (commandModule.shipPlan is Ship8) {
+		foreach (CommandModule headquarters in GameSpace.instance.headquartersShips) {
+			if (headquarters.shipPlan is Ship8) {
 				return true;
 			}
 		}
@@ -433,8 +433,8 @@ public class BuildShipButton : BuildShipContainer, IPointerClickHandler, IPointe
         }
         Vector3[] mpsV3 = new Vector3[modulePlans.Count];
         int i=0;
-        foreach (ShipPlan.ModulePlan v in modulePlans) {
-        	mpsV3[i] = new Vector3((int)v.moduleType,v.locX,v.locY);
+        foreach (ShipPlan.ModulePlan mp in modulePlans) {
+        	mpsV3[i] = new Vector3((int)mp.moduleType,mp.locX,mp.locY);
         	i++;
         }
         tag.Add("mps",new NBT.Tags.TagVector3Array(mpsV3));

@@ -59,9 +59,9 @@ public class BuildShipData{
         int newWidth, newHeight;
         if (width >= height) {
             newWidth = 64;
-            newHeight = (int)((float)height / (float)width * 64);
+            newHeight = (int)((float)height / width * 64);
         } else {
-            newWidth = (int)((float)width / (float)height * 64);
+            newWidth = (int)((float)width / height * 64);
             newHeight = 64;
         }
         TextureScale.Bilinear (texture, newWidth, newHeight);

@@ -153,9 +153,9 @@ public class ShipInfoHullDisplay : MonoBehaviour {
 				float quadLeft = x*gridSpacing;
 				float quadBottom = y*gridSpacing;
 
-				float bumpScale = 0f;
+				float vOffset = 0f;
 				if( hullSectionType > 10 ) {
-					bumpScale = 0.25f*2f;
+					vOffset = 0.25f*2f;
 				}
 
 				normals[ i * 4 + 0] = new Vector3( 0, 0, -1 );
@@ -170,10 +170,10 @@ public class ShipInfoHullDisplay : MonoBehaviour {
 				tangents[i * 4 + 2] = new Vector4( 1f, 0f, 0f, -1f );
 				tangents[i * 4 + 3] = new Vector4( 1f, 0f, 0f, -1f );
 				
-				uv[ i * 4 + 0 ] = new Vector2( (quadLeft+xOne)/wholeWidth, (quadBottom+yOne)/wholeHeight + bumpScale );
-				uv[i * 4 + 1] = new Vector2( (quadLeft+xTwo)/wholeWidth, (quadBottom+yTwo)/wholeHeight + bumpScale );
-				uv[i * 4 + 2] = new Vector2( (quadLeft+xThree)/wholeWidth, (quadBottom+yThree)/wholeHeight + bumpScale );
-				uv[i * 4 + 3] = new Vector2( (quadLeft+xFour)/wholeWidth, (quadBottom+yFour)/wholeHeight + bumpScale );
+				uv[ i * 4 + 0 ] = new Vector2( (quadLeft+xOne)/wholeWidth, (quadBottom+yOne)/wholeHeight + vOffset );
+				uv[i * 4 + 1] = new Vector2( (quadLeft+xTwo)/wholeWidth, (quadBottom+yTwo)/wholeHeight + vOffset );
+				uv[i * 4 + 2] = new Vector2( (quadLeft+xThree)/wholeWidth, (quadBottom+yThree)/wholeHeight + vOffset );
+				uv[i * 4 + 3] = new Vector2( (quadLeft+xFour)/wholeWidth, (quadBottom+yFour)/wholeHeight + vOffset );
 				
 				
 			}

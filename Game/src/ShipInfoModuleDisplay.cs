@@ -201,12 +201,12 @@ public class ShipInfoModuleDisplay : MonoBehaviour {
 			float xTwoShift = 0, yTwoShift = ShipPlan.GetModuleHeight( mp.moduleType ) * gridSpacing;
 			float xThreeShift = ShipPlan.GetModuleWidth( mp.moduleType ) * gridSpacing, yThreeShift = ShipPlan.GetModuleHeight( mp.moduleType ) * gridSpacing;
 			float xFourShift = ShipPlan.GetModuleWidth( mp.moduleType ) * gridSpacing, yFourShift = 0;
-			float hullZ = 0;
+			float moduleZ = 0;
 			
-			vs[i * 4 + 0] = new Vector3( x1 + xOneShift, y1 + yOneShift, hullZ ); 
-			vs[i * 4 + 1] = new Vector3( x1 + xTwoShift, y1 + yTwoShift, hullZ ); 
-			vs[i * 4 + 2] = new Vector3( x1 + xThreeShift, y1 + yThreeShift, hullZ ); 
-			vs[i * 4 + 3] = new Vector3( x1 + xFourShift, y1 + yFourShift, hullZ );
+			vs[i * 4 + 0] = new Vector3( x1 + xOneShift, y1 + yOneShift, moduleZ ); 
+			vs[i * 4 + 1] = new Vector3( x1 + xTwoShift, y1 + yTwoShift, moduleZ ); 
+			vs[i * 4 + 2] = new Vector3( x1 + xThreeShift, y1 + yThreeShift, moduleZ ); 
+			vs[i * 4 + 3] = new Vector3( x1 + xFourShift, y1 + yFourShift, moduleZ );
 			
 			
 		}

@@ -154,23 +154,23 @@ public class UploadShipManager : MonoBehaviour {
 		DrawModulesTexture(buildShipContainer, pixels, hullWidth * 32);
 
 		Texture2D tempTexture = new Texture2D (hullWidth * 32 + 8, hullHeight * 32 + 8);
-		Color32 ucBG = new Color32((byte)0, (byte)0, (byte)0, 255);
+		Color32 borderColor = new Color32(0, 0, 0, 255);
 		for (int i = 0; i < tempTexture.width; i++) {
 			for (int j = 0; j < 4; j++) {
-				tempTexture.SetPixel(i, j, ucBG);
-				tempTexture.SetPixel(i, tempTexture.height - j - 1, ucBG);
+				tempTexture.SetPixel(i, j, borderColor);
+				tempTexture.SetPixel(i, tempTexture.height - j - 1, borderColor);
 			}
 		}
 		for (int j = 0; j < tempTexture.height; j++) {
 			for (int i = 0; i < 4; i++) {
-				tempTexture.SetPixel(i, j, ucBG);
-				tempTexture.SetPixel(tempTexture.width - 1 - i, j, ucBG);
+				tempTexture.SetPixel(i, j, borderColor);
+				tempTexture.SetPixel(tempTexture.width - 1 - i, j, borderColor);
 			}
 		}
 
 		for (int i = 0; i < pixels.Length; i++)
 			if (pixels[i].a == 0)
-				pixels[i] = new Color32 ((byte)0, (byte)0, (byte)0, 255);
+				pixels[i] = new Color32 (0, 0, 0, 255);
 		tempTexture.SetPixels32 (4, 4, hullWidth * 32, hullHeight * 32, pixels);
 		tempTexture.Apply ();
 		byte[] resultBytes = tempTexture.EncodeToPNG ();
@@ -188,27 +188,27 @@ public class UploadShipManager : MonoBehaviour {
 		for (int i = 0; i < wh; i++) {
 			int x = i % width;
 			int y = i / width;
-			int useK = hullPlan[x, y];
-			Color drawColor = (useK > 10)?  new Color(.7f,.7f,.7f) : Color.white;
+			int hullType = hullPlan[x, y];
+			Color drawColor = (hullType > 10)?  new Color(.7f,.7f,.7f) : Color.white;
 			ShipPlan.DrawTextureShape(pPM,hullPlan,pixels,textureWidth,textureHeight,x,y,drawColor);
 		}
 
 		return pixels;
 	}
 
-	void DrawModulesTexture(BuildShipContainer bsd, Color32[] pixels, int pixelsWidth) {
+	void DrawModulesTexture(BuildShipContainer bsc, Color32[] pixels, int pixelsWidth) {
 		int pPM = 32;
 
-		List<ShipPlan.ModulePlan> modulePlans = new List<ShipPlan.ModulePlan> (bsd.modulePlans);
+		List<ShipPlan.ModulePlan> modulePlans = new List<ShipPlan.ModulePlan> (bsc.modulePlans);
 
 		// Command module focused workaround
 		bool hasCommand = false;
-		foreach (ShipPlan.ModulePlan mp in bsd.modulePlans) {
+		foreach (ShipPlan.ModulePlan mp in bsc.modulePlans) {
 			if (mp.moduleType == ShipPlan.ModuleType.COMMAND)
 				hasCommand = true;
 		}
 		if (!hasCommand)
-			modulePlans.Add (new ShipPlan.ModulePlan (ShipPlan.ModuleType.COMMAND, bsd.commandModuleLoc.x, bsd.commandModuleLoc.y));
+			modulePlans.Add (new ShipPlan.ModulePlan (ShipPlan.ModuleType.COMMAND, bsc.commandModuleLoc.x, bsc.commandModuleLoc.y));
 
 		int len = modulePlans.Count;
 		for (int i = 0; i < len; i++) {
@@ -217,8 +217,8 @@ public class UploadShipManager : MonoBehaviour {
 			int y = mp.locY;
 			int pixelBaseX = x * pPM;
 			int pixelBaseY = y * pPM;
-			int moduleWidth = (int)ShipPlan.GetModuleWidth (mp.moduleType) * 32;
-			int moduleHeight = (int)ShipPlan.GetModuleHeight (mp.moduleType) * 32;
+			int moduleWidth = ShipPlan.GetModuleWidth (mp.moduleType) * pPM;
+			int moduleHeight = ShipPlan.GetModuleHeight (mp.moduleType) * pPM;
 			Sprite moduleSprite = GetModuleSprite (mp.moduleType);
 			Texture2D moduleTexture = moduleSprite.texture;
 			SetModulePixels (pixelBaseX, pixelBaseY, moduleWidth, moduleHeight, moduleTexture.GetPixels32 (), pixels, pixelsWidth);
@@ -382,7 +382,7 @@ public class UploadShipManager : MonoBehaviour {
 			WebClient webClient = new WebClient();
 			webClient.Encoding = System.Text.Encoding.UTF8;
 			webClient.Headers[HttpRequestHeader.ContentType] = "application/octet-stream";
-			webClient.UploadDataCompleted += new UploadDataCompletedEventHandler(UploadMapCallback);
+			webClient.UploadDataCompleted += new UploadDataCompletedEventHandler(UploadShipCallback);
 			
 			if(replaceID != -1)
 			webClient.UploadDataAsync(new Uri("https://daltador.example/particlefleet/updateship.php"), "POST", dataBuffer);
@@ -397,7 +397,7 @@ public class UploadShipManager : MonoBehaviour {
 		}	
 	}
 
-	void UploadMapCallback (object sender, UploadDataCompletedEventArgs e){
+	void UploadShipCallback (object sender, UploadDataCompletedEventArgs e){
 		if (e.Error != null) {
 			Debug.Log ("WWW Error: " + e.Error.Message);
 			uploadShipResult = "Communication Error: " + e.Error.Message;
