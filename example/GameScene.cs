@@ -123,20 +123,20 @@ public static class GameScene {
 		characters.maleUniforms = Sprites(blank, ranks);
 	}
 
-	static Sprite[] Sprites(Sprite s, int count) {
-		Sprite[] a = new Sprite[count];
+	static Sprite[] Sprites(Sprite sprite, int count) {
+		Sprite[] sprites = new Sprite[count];
 		for (int i = 0; i < count; i++) {
-			a[i] = s;
+			sprites[i] = sprite;
 		}
-		return a;
+		return sprites;
 	}
 
 	static GameObject BuildShipButtonPrefab(GameObject prefabs) {
 		GameObject go = Child(prefabs, "BuildShipButton", true);
-		BuildShipButton b = go.AddComponent<BuildShipButton>();
-		FillUI(b);
-		b.hilightImage.gameObject.SetActive(false);
-		b.deleteButton.onClick.AddListener(b.OnDeleteClicked);
+		BuildShipButton button = go.AddComponent<BuildShipButton>();
+		FillUI(button);
+		button.hilightImage.gameObject.SetActive(false);
+		button.deleteButton.onClick.AddListener(button.OnDeleteClicked);
 		return go;
 	}
 

@@ -28,7 +28,7 @@ public class Bonds : MonoBehaviour {
 	/// <summary>Key "l": one compound per bond, its particles by UID ("a", "b").</summary>
 	public TagCompound WriteData() {
 		TagCompound tag = new TagCompound();
-		TagList list = new TagList(10);
+		TagList list = new TagList(Tag.TAG_COMPOUND);
 		foreach (Bond bond in bonds) {
 			TagCompound t = new TagCompound();
 			t.Add("a", new TagInt(bond.a.UID));

@@ -221,15 +221,15 @@ public class CommandModule : Module {
 		foreach (HullSection hs in shipPlan.GetHullSections()) {
 			if (hs != null && hs.dead) deadCount++;
 		}
-		float f = maxHealth > 0 ? health / maxHealth : 1f;
+		float condition = maxHealth > 0 ? health / maxHealth : 1f;
 		if (shipPlan.totalHullCount > 0) {
-			f = Mathf.Min(f, 1f - (float)deadCount / shipPlan.totalHullCount);
+			condition = Mathf.Min(condition, 1f - (float)deadCount / shipPlan.totalHullCount);
 		}
-		if (f > 0.75f) {
+		if (condition > 0.75f) {
 			alertStatus = ALERT_STATUS.GREEN;
-		} else if (f > 0.5f) {
+		} else if (condition > 0.5f) {
 			alertStatus = ALERT_STATUS.YELLOW;
-		} else if (f > 0.25f) {
+		} else if (condition > 0.25f) {
 			alertStatus = ALERT_STATUS.ORANGE;
 		} else {
 			alertStatus = ALERT_STATUS.RED;
@@ -331,7 +331,7 @@ public class CommandModule : Module {
 		tag.Add("stn", new TagInt(stunTicks));
 		tag.Add("htb", new TagInt(hullToBuildCount));
 		tag.Add("shc", new TagInt(scannedHullCount));
-		TagList ms = new TagList(10);
+		TagList ms = new TagList(Tag.TAG_COMPOUND);
 		for (int i = 0; i < shipPlan.modules.Count; i++) {
 			Module m = shipPlan.GetModule(shipPlan.modules[i], null, true);
 			if (m != null) {

@@ -12,7 +12,7 @@ public class ConversationsManager : MonoBehaviour {
 
 	/// <summary>A list of compounds, each {"n": name}.</summary>
 	public TagList WriteData() {
-		TagList list = new TagList(10);
+		TagList list = new TagList(Tag.TAG_COMPOUND);
 		foreach (string name in conversations.Keys) {
 			TagCompound tag = new TagCompound();
 			tag.Add("n", new TagString(name));

@@ -52,16 +52,16 @@ public class GameControls : MonoBehaviour {
 	/// Starts building a ship of the button's design at the free cell nearest the mission's build
 	/// cell, and links the button and the new command module.
 	/// </summary>
-	public void BuildShip(BuildShipButton b) {
-		BuildShipData design = b.GetBuildShipData();
+	public void BuildShip(BuildShipButton button) {
+		BuildShipData design = button.GetBuildShipData();
 		int cellX;
 		int cellY;
 		if (!FindFreeCell(design, out cellX, out cellY)) {
 			return;
 		}
 		CommandModule cm = CommandModule.BuildShip(design, cellX, cellY, false);
-		b.commandModule = cm;
-		cm.buildShipButton = b;
+		button.commandModule = cm;
+		cm.buildShipButton = button;
 	}
 
 	/// <summary>
@@ -173,11 +173,11 @@ public class GameControls : MonoBehaviour {
 
 	/// <summary>The map editor's inventory: a design chosen in the ship browser joins the build list.</summary>
 	public void AddChosenCustomShipToInventory(BuildShipItem item) {
-		BuildShipButton b = GameSpace.instance.buildPanel.AddBuildButton();
+		BuildShipButton button = GameSpace.instance.buildPanel.AddBuildButton();
 		BuildShipData design = item.GetBuildShipData().GetCopy();
-		b.AssignBuildShipData(design);
-		b.shipName = design.shipName;
-		b.RefreshIcon();
+		button.AssignBuildShipData(design);
+		button.shipName = design.shipName;
+		button.RefreshIcon();
 	}
 
 	/// <summary>

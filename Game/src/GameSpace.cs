@@ -375,7 +375,7 @@ public class GameSpace : MonoBehaviour {
 		root.Add("bx", new TagInt(buildCellX));
 		root.Add("by", new TagInt(buildCellY));
 		root.Add("fhl", new TagByte(failOnHQLoss ? (byte)1 : (byte)0));
-		TagList unitList = new TagList(10);
+		TagList unitList = new TagList(Tag.TAG_COMPOUND);
 		foreach (UnitManager u in units) {
 			string dataName = u.GetDataName();
 			if (u.dead || dataName == null) {
@@ -397,7 +397,7 @@ public class GameSpace : MonoBehaviour {
 			unitList.Add(unitTag);
 		}
 		root.Add("units", unitList);
-		TagList buildList = new TagList(10);
+		TagList buildList = new TagList(Tag.TAG_COMPOUND);
 		foreach (BuildShipButton b in buildPanel.buildShipButtons) {
 			buildList.Add(b.WriteData());
 		}
@@ -411,7 +411,7 @@ public class GameSpace : MonoBehaviour {
 			root.Add("mv", new TagByte(missionStats.completeVictory ? (byte)1 : (byte)0));
 		}
 		MemoryStream stream = new MemoryStream();
-		stream.WriteByte((byte)10);
+		stream.WriteByte(Tag.TAG_COMPOUND);
 		TagString.WriteString(stream, "root");
 		root.writeTag(stream);
 		return stream.ToArray();

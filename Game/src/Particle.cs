@@ -88,25 +88,25 @@ public class Particle {
 
 	UnitManager FindNearestOpposing(bool emitters, bool ships) {
 		UnitManager best = null;
-		float bestD = float.MaxValue;
+		float bestDistSq = float.MaxValue;
 		if (emitters) {
 			foreach (UnitManager u in GameSpace.instance.emitters) {
-				Consider(u, ref best, ref bestD);
+				Consider(u, ref best, ref bestDistSq);
 			}
 		}
 		if (ships) {
 			foreach (UnitManager u in GameSpace.instance.commandModules) {
-				Consider(u, ref best, ref bestD);
+				Consider(u, ref best, ref bestDistSq);
 			}
 		}
 		return best;
 	}
 
-	void Consider(UnitManager u, ref UnitManager best, ref float bestD) {
+	void Consider(UnitManager u, ref UnitManager best, ref float bestDistSq) {
 		if (u == null || u.dead || u.enemy == enemy) return;
-		float d = (u.transform.position - position).sqrMagnitude;
-		if (d < bestD) {
-			bestD = d;
+		float distSq = (u.transform.position - position).sqrMagnitude;
+		if (distSq < bestDistSq) {
+			bestDistSq = distSq;
 			best = u;
 		}
 	}

@@ -102,7 +102,7 @@ public class Particles : MonoBehaviour {
 		ResolveLinks();
 		TagCompound tag = new TagCompound();
 		tag.Add("n", new TagInt(nextUID));
-		TagList list = new TagList(10);
+		TagList list = new TagList(Tag.TAG_COMPOUND);
 		foreach (Particle p in particles) {
 			if (p != null) list.Add(p.WriteData());
 		}
